@@ -1,0 +1,13 @@
+namespace ChartboostSDK {
+
+	/// <summary>
+	/// Reasons a Chartboost ad click can fail.
+	/// </summary>
+	public enum CBClickError {
+		UriInvalid,
+		UriUnrecognized,
+		AgeGateFailure,
+		Internal
+	}
+
+}
