@@ -92,7 +92,7 @@ namespace UnityEngine
 		static float Deg(double rad)
 		{
 			double d = rad * 180 / Math.PI;
-			d = Math.Round(d, 3);
+			d = Math.Round(d, 3) + 0.0;
 			d %= 360;
 			if (d < 0) d += 360;
 			if (d >= 360) d -= 360;

@@ -249,15 +249,19 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 		public Vector3 localPosition;
 		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = new Vector3(1, 1, 1);
+		public Vector3 lossyScale { get { Vector3 p = parentT == null ? new Vector3(1, 1, 1) : parentT.lossyScale; return new Vector3(p.x * localScale.x, p.y * localScale.y, p.z * localScale.z); } }
 
 		public Transform parent
 		{
 			get => parentT;
 			set
 			{
-				Vector3 p = position; Quaternion r = rotation;
+				Vector3 p = position, s = lossyScale; Quaternion r = rotation;
 				var before = Tree().Select(t => t.gameObject.activeInHierarchy).ToList();
 				SetParentRaw(value);
+				Vector3 ps = value == null ? new Vector3(1, 1, 1) : value.lossyScale;
+				localScale = new Vector3(s.x / ps.x, s.y / ps.y, s.z / ps.z);
 				position = p; rotation = r;
 				Engine.ActivityChanged(this, before);
 			}
@@ -298,8 +302,8 @@ namespace UnityEngine
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 forward => rotation * Vector3.forward;
 
-		public Vector3 TransformPoint(Vector3 p) => position + rotation * p;
-		public Vector3 InverseTransformPoint(Vector3 p) => Quaternion.Inverse(rotation) * (p - position);
+		public Vector3 TransformPoint(Vector3 p) { Vector3 s = lossyScale; return position + rotation * new Vector3(p.x * s.x, p.y * s.y, p.z * s.z); }
+		public Vector3 InverseTransformPoint(Vector3 p) { Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position); return new Vector3(l.x / s.x, l.y / s.y, l.z / s.z); }
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 		public void Translate(Vector3 v) => position += rotation * v;
@@ -315,6 +319,7 @@ namespace UnityEngine
 			var s = (Transform)source;
 			localPosition = s.localPosition;
 			localRotation = s.localRotation;
+			localScale = s.localScale;
 		}
 	}
 

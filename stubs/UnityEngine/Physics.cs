@@ -88,7 +88,7 @@ namespace UnityEngine
 
 		internal override void Bounds()
 		{
-			Vector3 c = transform.TransformPoint(center), h = size * 0.5f;
+			Vector3 c = transform.TransformPoint(center), l = transform.lossyScale, h = new Vector3(size.x * l.x, size.y * l.y, size.z * l.z) * 0.5f;
 			Vector3 ex = transform.right * h.x, ey = transform.up * h.y, ez = transform.forward * h.z;
 			var e = new Vector3(Math.Abs(ex.x) + Math.Abs(ey.x) + Math.Abs(ez.x), Math.Abs(ex.y) + Math.Abs(ey.y) + Math.Abs(ez.y), Math.Abs(ex.z) + Math.Abs(ey.z) + Math.Abs(ez.z));
 			min = c - e; max = c + e;

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static partial class Scenes
+{
+	/// <summary>Scene 6: to be built.</summary>
+	static void TestTrack() { }
+}
