@@ -177,7 +177,7 @@ namespace UnityEngine
 				if (m.coroutines.Count == 0 || !m.gameObject.activeInHierarchy || m.destroyed) continue;
 				foreach (var c in m.coroutines.ToArray())
 				{
-					if (c.nextFrame) { c.nextFrame = false; continue; }
+					if (c.frame == Host.FrameCount) continue;
 					if (c.wait > 0) { c.wait -= Time.deltaTime; if (c.wait > 0) continue; }
 					Step(m, c);
 				}
@@ -191,7 +191,7 @@ namespace UnityEngine
 			catch (Exception e) { Error(m, "coroutine", e); more = false; }
 			if (!more) { m.coroutines.Remove(c); return; }
 			c.wait = c.routine.Current is WaitForSeconds w ? w.seconds : 0;
-			c.nextFrame = c.wait <= 0;
+			c.frame = Host.FrameCount;
 		}
 
 		internal static void Destroys()

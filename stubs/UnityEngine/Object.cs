@@ -171,7 +171,7 @@ namespace UnityEngine
 	{
 		internal IEnumerator routine;
 		internal float wait;
-		internal bool nextFrame;
+		internal int frame;
 	}
 
 	public class YieldInstruction { }
