@@ -81,6 +81,8 @@ public static class Commands
 		}
 		var pooled = Host.SceneObjects.Where(g => g.activeInHierarchy && g.GetComponent<PoolObject>()).GroupBy(g => g.GetComponent<PoolObject>().poolName);
 		foreach (var pool in pooled.OrderBy(p => p.Key)) Console.WriteLine($"pool {pool.Key}: {pool.Count()}");
+		foreach (var go in Host.SceneObjects.Where(g => g.activeInHierarchy && g.GetComponent<AudioSource>() is AudioSource a && a.plays > 0))
+			Console.WriteLine($"sound {Path(go.transform)}: {go.GetComponent<AudioSource>().plays} plays");
 		foreach (var pref in Host.SavedPrefs) Console.WriteLine($"pref {pref.Key} = {pref.Value}");
 	}
 
