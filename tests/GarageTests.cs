@@ -131,14 +131,14 @@ public class GarageTests
 	[Fact]
 	public void TheLastLevelIsFullyUpgradedAndSellsNoMore()
 	{
-		// The Van's handling goes up to 6; level 6 costs 220 * (2 * 6^2 + 6).
-		Open(20000, bought: "005", set: "005");
+		// The Van's handling goes up to 6; level 6 costs 220 * (2 * 6^2 + 6), and the cash left would buy a 7th.
+		Open(50000, bought: "005", set: "005");
 		Run("click ParkingMain.OnUpgrade");
 		Assert.Equal("17160 cash", Button(2));
 		Run("click ParkingMain.OnUpgradeButton 3");
 		Assert.Equal("Fully upgraded", Button(2));
 		Run("click ParkingMain.OnUpgradeButton 3");
-		Assert.Equal(2840, PlayerPrefs.GetInt("Cash"));
+		Assert.Equal(32840, PlayerPrefs.GetInt("Cash"));
 		Assert.StartsWith("006", PlayerPrefs.GetString("CarsUpgrades"));
 	}
 
@@ -159,7 +159,10 @@ public class GarageTests
 	public void TheEndsClamp()
 	{
 		Open(0);
-		Run("touch 100 200", "move 900 200", "lift", "wait 1");
+		// Held past the first car, the view stops there.
+		Run("touch 100 200", "move 900 200", "wait 1");
+		Assert.InRange(Camera.position.x, 243, 262);
+		Run("lift", "wait 1");
 		Assert.Equal("Van", Name);
 		Assert.Equal(0, Camera.GetComponent<AudioSource>().plays);
 
