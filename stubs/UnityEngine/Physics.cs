@@ -1,6 +1,7 @@
 // Stands in for the Unity engine's physics, plainly: bodies under gravity, forces and drag, box
 // colliders seen as world boxes round their rotated extents, pushed apart along the axis of least
 // overlap, with collision and trigger messages. As in Unity, a pair needs a Rigidbody on one side.
+// A FixedJoint makes a child body a rigid part of its parent body.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +12,16 @@ namespace UnityEngine
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 
 	public class PhysicMaterial : Object { }
+
+	public class Joint : Component
+	{
+		public Rigidbody connectedBody;
+	}
+
+	/// <summary>Holds its body, a child of connectedBody, rigidly in place: the body moves as a part
+	/// of connectedBody (its forces push and turn that body, its contacts move it), and the two do
+	/// not collide.</summary>
+	public class FixedJoint : Joint { }
 
 	public class Rigidbody : Component
 	{
@@ -47,9 +58,30 @@ namespace UnityEngine
 		}
 		public void AddTorque(float x, float y, float z) => AddTorque(new Vector3(x, y, z));
 
+		/// <summary>The body that a FixedJoint holds this one to, or null.</summary>
+		internal Rigidbody holder => GetComponent<FixedJoint>() is FixedJoint j && j.connectedBody && j.connectedBody.gameObject.activeInHierarchy ? j.connectedBody : null;
+
+		/// <summary>A held body hands its forces to its holder, at its own position.</summary>
+		internal void PassOn()
+		{
+			if (holder is not Rigidbody h) return;
+			Vector3 p = dv * mass;
+			h.AddForce(p, ForceMode.Impulse);
+			h.AddTorque(Vector3.Cross(transform.position - h.transform.position, p), ForceMode.Impulse);
+			dv = dw = Vector3.zero;
+		}
+
+		/// <summary>A held body moves with its holder: it takes the velocity of its point of it.</summary>
+		internal void Follow()
+		{
+			if (holder is not Rigidbody h) return;
+			velocity = h.velocity + Vector3.Cross(h.angularVelocity, transform.position - h.transform.position);
+			angularVelocity = h.angularVelocity;
+		}
+
 		internal void Integrate(float dt)
 		{
-			if (isKinematic) { dv = dw = Vector3.zero; return; }
+			if (isKinematic || holder) { dv = dw = Vector3.zero; return; }
 			velocity += Physics.gravity * dt + dv;
 			angularVelocity += dw;
 			dv = dw = Vector3.zero;
@@ -140,9 +172,11 @@ namespace UnityEngine
 
 		internal static void Step(float dt)
 		{
-			foreach (var rb in bodies.ToArray()) if (!rb.destroyed && rb.gameObject.activeInHierarchy) rb.Integrate(dt);
+			var moving = bodies.Where(rb => !rb.destroyed && rb.gameObject.activeInHierarchy).ToList();
+			foreach (var rb in moving) rb.PassOn();
+			foreach (var rb in moving) rb.Integrate(dt);
 			var list = ActiveColliders();
-			var body = list.ToDictionary(c => c, c => c.attachedRigidbody);
+			var body = list.ToDictionary(c => c, c => c.attachedRigidbody is Rigidbody r ? r.holder ?? r : null);
 			list.Sort((a, b) => a.min.x.CompareTo(b.min.x));
 			var now = new Dictionary<(Collider, Collider), bool>();
 			var events = new List<(Collider, Collider, bool, Vector3)>();
@@ -170,6 +204,7 @@ namespace UnityEngine
 				if (!now.ContainsKey(old.Key) && old.Key.Item1.Active && old.Key.Item2.Active)
 					Send(old.Key.Item1, old.Key.Item2, old.Value, "Exit", Vector3.zero);
 			touching = now;
+			foreach (var rb in moving) rb.Follow();
 		}
 
 		static bool Dynamic(Rigidbody rb) => rb != null && !rb.isKinematic;
