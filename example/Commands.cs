@@ -79,6 +79,8 @@ public static class Commands
 			var text = go.GetComponent<Text>();
 			if (text && text.enabled) Console.WriteLine($"text {Path(go.transform)}: {text.text}");
 		}
+		var player = GameObject.FindGameObjectWithTag("Player");
+		if (player) Console.WriteLine($"player at {player.transform.position}, heading {player.transform.eulerAngles.y:F0}");
 		var pooled = Host.SceneObjects.Where(g => g.activeInHierarchy && g.GetComponent<PoolObject>()).GroupBy(g => g.GetComponent<PoolObject>().poolName);
 		foreach (var pool in pooled.OrderBy(p => p.Key)) Console.WriteLine($"pool {pool.Key}: {pool.Count()}");
 		foreach (var pref in Host.SavedPrefs) Console.WriteLine($"pref {pref.Key} = {pref.Value}");
