@@ -160,7 +160,8 @@ namespace UnityEngine
 					if (trigger && (a.min.x >= b.max.x || b.min.x >= a.max.x || a.min.y >= b.max.y || b.min.y >= a.max.y || a.min.z >= b.max.z || b.min.z >= a.max.z)) continue;
 					var key = a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a);
 					now[key] = trigger;
-					Vector3 rel = (ra ? ra.velocity : Vector3.zero) - (rb ? rb.velocity : Vector3.zero);
+					// As Unity reports it: the other body's velocity relative to this one (a falling ball sees it upward).
+					Vector3 rel = (rb ? rb.velocity : Vector3.zero) - (ra ? ra.velocity : Vector3.zero);
 					if (!trigger) Resolve(a, b, ra, rb);
 					events.Add((key.Item1, key.Item2, trigger, key.Item1 == a ? rel : -rel));
 				}
