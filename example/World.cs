@@ -16,9 +16,14 @@ public static partial class Scenes
 
 	/// <summary>The road tiles by the pool names TilesInfo builds, tagged with their names; also
 	/// Resources, for UltraGoList.SpawnAsNull.</summary>
-	public static (string, GameObject)[] RoadTiles() => roadTiles ??= new[] { "Empty", "Forward", "Turn", "Crossroad", "Tripleroad" }
-		.Select(n => ("Tile" + n + "Prefab", Asset(() => Make("Tile" + n + "Prefab", n, typeof(NewTileScript)))))
-		.Select(t => { Host.Resource(t.Item1, t.Item2); return t; }).ToArray();
+	public static (string, GameObject)[] RoadTiles()
+	{
+		if (roadTiles != null) return roadTiles;
+		roadTiles = new[] { "Empty", "Forward", "Turn", "Crossroad", "Tripleroad" }
+			.Select(n => ("Tile" + n + "Prefab", Asset(() => Make("Tile" + n + "Prefab", n, typeof(NewTileScript))))).ToArray();
+		foreach (var (name, tile) in roadTiles) Host.Resource(name, tile);
+		return roadTiles;
+	}
 
 	/// <summary>Called at the end of the chase scene's build: once Main has made its road map and
 	/// placed the player, a crossroad goes into the map at the player's cell, and NewTileScript
@@ -38,7 +43,7 @@ public static partial class Scenes
 
 	/// <summary>A 360 square of ground with a road along z through its middle: rails, a "Stops"
 	/// trigger at each end, buildings beside it and six traffic spawners above its two lanes; the
-	/// special tiles add their airport, props, lake or sea on the +x side.</summary>
+	/// special tiles add their airport, props or lake on the +x side, or a sea across the middle.</summary>
 	static GameObject BigTile(string kind)
 	{
 		var spawners = Make("Spawners", typeof(SpawnersParentScript));
@@ -57,7 +62,7 @@ public static partial class Scenes
 				Make("Stops", "Stops", 19, typeof(BoxCollider)).Box(20, 2, 2, true).At(0, 1, 170),
 				Make("Stops", "Stops", 19, typeof(BoxCollider)).Box(20, 2, 2, true).At(0, 1, -170)),
 			spawners);
-		foreach (var (x, z) in new[] { (-60, 60), (-60, -60), (60, 60), (60, -60) }.Take(kind.Length == 1 ? 4 : 2))
+		foreach (var (x, z) in kind.Length == 1 ? new[] { (-60, 60), (-60, -60), (60, 60), (60, -60) } : new[] { (-60, 140), (-60, -140) })
 			Add(tile, Make("Building", "Building", 11, typeof(BoxCollider), typeof(MeshRenderer)).Box(40, 20, 40).At(x, 10, z));
 		if (kind == "Airport")
 		{
@@ -69,6 +74,9 @@ public static partial class Scenes
 		}
 		if (kind == "MB")
 		{
+			// Gas props burst when hit; not fixed (fxd), as a kinematic one would stop the car dead
+			// and only a car still faster than 7 after the hit bursts it. PhysObjectScript puts
+			// props back when the tile comes back from the pool.
 			for (int z = -150; z <= 150; z += 30)
 			{
 				var gas = Make("Gas", 21, typeof(ExplodingObjectScript), typeof(PhysObjectScript), typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer),
@@ -115,7 +123,8 @@ public static partial class Scenes
 		return tree;
 	}
 
-	/// <summary>A jet: JetScript moves it, so its body is kinematic.</summary>
+	/// <summary>A jet. JetScript moves it by its transform, so its body is kinematic; at speed 70,
+	/// the speed JetScript gives its body, a jet coming in from 430 out lands on the runway.</summary>
 	static GameObject Jet(string name)
 	{
 		var jet = Make(name, "Jet", typeof(JetScript), typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer)).Box(12, 3, 14);
