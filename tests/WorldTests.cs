@@ -117,12 +117,14 @@ public class WorldTests
 		Assert.False(box[0].GetComponent<Rigidbody>().isKinematic);
 		Assert.True(box[5].GetComponent<Rigidbody>().isKinematic);
 		var gas = Host.SceneObjects.Where(g => g.name == "Gas").ElementAt(1);
-		Frames(60);
+		for (int i = 0; i < 60 && main.score == 0; i++) Frames(1);
+		Frames(1);
 		Assert.Equal(355 + 15, main.score);
 		Assert.Equal(75, main.plusCash);
 		Assert.True(gas.transform.GetChild(0).gameObject.activeSelf);
 		Assert.True(gas.transform.GetChild(1).GetComponent<MeshRenderer>().enabled);
-		Assert.True(car.transform.position.y > 1);
+		Assert.InRange(car.GetComponent<Rigidbody>().velocity.z, 0, 30);
+		Frames(30);
 		var fir = Host.SceneObjects.First(g => g.name == "Fir" && g.transform.position.z == -90);
 		car.transform.position = new Vector3(60, 0.75f, -115);
 		car.transform.rotation = Quaternion.identity;
@@ -255,19 +257,19 @@ public class WorldTests
 	public void TrafficLosesHpOnHardHitsAndExplodesOnceForScoreAndCash()
 	{
 		Scene("1", 20, -10);
-		var wall = Scenes.Make("Wall", typeof(BoxCollider)).Box(20, 4, 1).At(-5, 2, 0);
-		var car = EasyObjectPool.instance.GetObjectFromPool("TrafficSedan1Prefab", new Vector3(-5, 0.75f, -20), Quaternion.identity).GetComponent<NewTrafficScript>();
+		Scenes.Make("Wall", typeof(BoxCollider)).Box(20, 4, 1).At(-5, 2, 0);
+		var sedan = EasyObjectPool.instance.GetObjectFromPool("TrafficSedan1Prefab", new Vector3(-5, 0.75f, -20), Quaternion.identity).GetComponent<NewTrafficScript>();
 		Frames(90);
-		Assert.True(car.unmoved);
-		Assert.Equal(50 - car.spdlock * 0.07f, car.hp, 1);
-		Assert.True(car.transform.GetChild(5).gameObject.activeSelf);
-		car.hp = -1;
+		Assert.True(sedan.unmoved);
+		Assert.Equal(50 - sedan.spdlock * 0.07f, sedan.hp, 1);
+		Assert.True(sedan.transform.GetChild(5).gameObject.activeSelf);
+		sedan.hp = -1;
 		Frames(1);
-		Assert.Equal((355, 75, -228f), (main.score, main.plusCash, car.hp));
-		Assert.True(car.transform.GetChild(4).gameObject.activeSelf && car.transform.GetChild(6).gameObject.activeSelf);
-		Assert.True(car.transform.GetChild(3).GetComponent<MeshRenderer>().enabled && !car.GetComponent<MeshRenderer>().enabled);
+		Assert.Equal((355, 75, -228f), (main.score, main.plusCash, sedan.hp));
+		Assert.True(sedan.transform.GetChild(4).gameObject.activeSelf && sedan.transform.GetChild(6).gameObject.activeSelf);
+		Assert.True(sedan.transform.GetChild(3).GetComponent<MeshRenderer>().enabled && !sedan.GetComponent<MeshRenderer>().enabled);
 		Frames(120);
-		Assert.Equal((355, 75, -228f), (main.score, main.plusCash, car.hp));
+		Assert.Equal((355, 75, -228f), (main.score, main.plusCash, sedan.hp));
 		Assert.Empty(Host.Errors);
 	}
 
