@@ -35,9 +35,9 @@ namespace UnityEngine
 			var map = new Dictionary<object, object>();
 			GameObject clone = source.CloneTree(map, null);
 			clone.name = source.name + "(Clone)";
-			if (position.HasValue) { clone.transform.localPosition = position.Value; clone.transform.localRotation = rotation.Value; }
 			foreach (var pair in map)
 				if (pair.Key is Component c) ((Component)pair.Value).CopyFrom(c, map);
+			if (position.HasValue) { clone.transform.localPosition = position.Value; clone.transform.localRotation = rotation.Value; }
 			Engine.Arrive(clone);
 			return original is GameObject ? clone : (Object)map[original];
 		}
