@@ -22,7 +22,7 @@ public static partial class Scenes
 			Ui("Steer", Ui("Left", typeof(RawImage)), Ui("Right", typeof(RawImage))), Off(Ui("EText", typeof(Text), typeof(ETextScript))));
 		Make("Music", "Music", typeof(AudioSource), typeof(GameMusic));
 		Pool(WorldPool().Concat(chase ??= new[] {
-			("PoliceCar1Prefab", Asset(() => Police("PoliceCar1Prefab", 100))), ("PoliceCar2Prefab", Asset(() => Police("PoliceCar2Prefab", 200))),
+			("PoliceCar1Prefab", Asset(() => Police("PoliceCar1Prefab", 100, 1))), ("PoliceCar2Prefab", Asset(() => Police("PoliceCar2Prefab", 200, 0.5f))),
 			("TankPrefab", Asset(Tank)), ("ShellPrefab", Asset(Shell)),
 			("SkidPrefab", Asset(() => Make("Skid", typeof(SkidScript), typeof(TrailRenderer)))) }).ToArray());
 	}
@@ -67,8 +67,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>A cop: a detector ahead on each side (the "r" one on the right) and a ground
-	/// trigger under it.</summary>
-	static GameObject Police(string name, float mass)
+	/// trigger under it. Its drag sets its top speed: 60 for both kinds.</summary>
+	static GameObject Police(string name, float mass, float drag)
 	{
 		GameObject Off(GameObject go) { go.SetActive(false); return go; }
 		var cop = Make(name, "Police", 10, typeof(PoliceScript), typeof(Rigidbody),
@@ -78,7 +78,7 @@ public static partial class Scenes
 			Make("GroundTrigger", typeof(PoliceGroundTriggerScript)).Box(1.6f, 0.4f, 3.5f, true).At(0, -0.75f, 0),
 			Make("-"), Make("Exploded", typeof(MeshRenderer)), Off(Make("Explosion")), Off(Make("Smoke")), Off(Make("Fire")));
 		cop.Box(2, 1.5f, 4.5f).GetComponent<Rigidbody>().mass = mass;
-		cop.GetComponent<Rigidbody>().drag = 0.5f;
+		cop.GetComponent<Rigidbody>().drag = drag;
 		cop.transform.GetChild(5).GetComponent<MeshRenderer>().enabled = false;
 		return cop;
 	}

@@ -99,4 +99,255 @@ public class ChaseTests
 		Commands.Wait(1);
 		Assert.True(UI(11).GetChild(0).GetComponent<RawImage>().color.a < 0);
 	}
+
+	[Fact]
+	public void ScoreRisesWithTimeStarsBlinkAndTheTextTurnsYellowPastTheHighScore()
+	{
+		Keys();
+		PlayerPrefs.SetInt("HS", 100);
+		var main = Chase();
+		Assert.Equal("★ ", Text(UI(2).GetChild(0).GetChild(0)));
+		Assert.NotEqual(Color.yellow.b, UI(1).GetComponent<Text>().color.b);
+		Commands.Wait(3);
+		Assert.InRange(main.score, 35 * 4, 35 * 4 + 15 * 3);
+		Assert.Equal("Score: " + main.score, Text(UI(1)));
+		Assert.Equal(Color.yellow.b, UI(1).GetComponent<Text>().color.b);
+
+		main.score = 1480;
+		var shown = new HashSet<string>();
+		for (int i = 0; i < 90; i++) { Host.Frame(); shown.Add(Text(UI(2).GetChild(0).GetChild(0))); }
+		Assert.Equal(new[] { "★ ★ ", " " }, shown.OrderByDescending(t => t.Length));
+		Assert.Equal(2, main.stars);
+	}
+
+	[Fact]
+	public void CopsSpawnCloseInLeaveInSurplusAndExplodeForCash()
+	{
+		var main = Open();
+		float nearest = 1000;
+		var sirens = new HashSet<bool>();
+		for (int i = 0; i < 240; i++)
+		{
+			Host.Frame();
+			foreach (var cop in GameObject.FindGameObjectsWithTag("Police"))
+			{
+				nearest = Math.Min(nearest, (cop.transform.position - main.car.transform.position).magnitude);
+				sirens.Add(cop.transform.GetChild(0).GetChild(0).GetChild(0).gameObject.activeSelf);
+			}
+		}
+		Assert.Equal(2, Pooled("PoliceCar1Prefab"));
+		Assert.True(nearest < 10);
+		Assert.Equal(2, sirens.Count);
+
+		main.score = 20600;
+		Commands.Wait(2);
+		Assert.Equal((5, 5, 2), (Pooled("PoliceCar1Prefab"), Pooled("PoliceCar2Prefab"), Pooled("TankPrefab")));
+		Assert.True(Pooled("ShellPrefab") > 0);
+		main.score = 0;
+		Commands.Wait(0.5f);
+		Assert.Equal((2, 0, 0), (Pooled("PoliceCar1Prefab"), Pooled("PoliceCar2Prefab"), Pooled("TankPrefab")));
+
+		var wreck = GameObject.FindGameObjectsWithTag("Police")[0].GetComponent<PoliceScript>();
+		int score = main.score;
+		wreck.hp = -1;
+		Host.Frame();
+		Host.Frame();
+		Assert.True(wreck.died);
+		Assert.Equal(200, main.plusCash);
+		Assert.True(main.score >= score + 725);
+		Assert.Equal("+200", Text(UI(12)));
+		Assert.Equal("Cash: 200", Text(UI(6)));
+	}
+
+	[Fact]
+	public void CopsHoldingARockingCarBustItAndThePayoutIsSaved()
+	{
+		var main = Open();
+		float rate = main.scoreB;
+		Commands.Wait(3);
+		for (int i = 0; i < 6 && !main.busted; i++)
+		{
+			Commands.Run("hold LeftArrow"); Commands.Run("hold RightArrow"); Commands.Wait(2.5f);
+			Commands.Run("release LeftArrow"); Commands.Run("release RightArrow"); Commands.Wait(2.5f);
+		}
+		Assert.True(main.busted);
+		Commands.Wait(1.5f);
+		var panel = UI(5);
+		Assert.True(panel.gameObject.activeSelf);
+		Assert.False(UI(1).gameObject.activeSelf);
+		Assert.Equal("Busted!", Text(panel.GetChild(0)));
+		int score = int.Parse(Text(panel.GetChild(1)).Split(' ').Last());
+		Assert.Equal("New High Score! " + score, Text(panel.GetChild(1)));
+		int payout = Payout(rate, score);
+		Assert.Equal("+" + payout + " Cash", Text(panel.GetChild(4)));
+		Assert.Equal(payout + main.plusCash, PlayerPrefs.GetInt("Cash"));
+		Assert.Equal(score, PlayerPrefs.GetInt("HS"));
+		Assert.Equal(1, PlayerPrefs.GetInt("GamesPlayed"));
+	}
+
+	[Fact]
+	public void PauseResumeQuitNoYesAndRestart()
+	{
+		Keys();
+		PlayerPrefs.SetInt("HS", 5000);
+		var main = Chase();
+		Commands.Wait(1);
+		var at = main.car.transform.position;
+		Commands.Run("press Escape");
+		Assert.Equal(0, Time.timeScale);
+		Assert.True(UI(4).gameObject.activeSelf);
+		Assert.Equal("High Score: 5000", Text(UI(4).GetChild(2)));
+		Commands.Wait(1);
+		Assert.Equal(at, main.car.transform.position);
+		Commands.Run("press Escape");
+		Assert.Equal(1.1f, Time.timeScale);
+		Assert.False(UI(4).gameObject.activeSelf);
+
+		Commands.Run("click Main.OnPause");
+		Commands.Run("click Main.OnQuit");
+		Assert.True(UI(4).GetChild(1).gameObject.activeSelf);
+		Assert.False(UI(4).GetChild(0).gameObject.activeSelf);
+		Assert.Equal("Are you sure?", Text(UI(4).GetChild(1).GetChild(0)));
+		Commands.Run("click Main.OnNo");
+		Assert.True(UI(4).GetChild(0).gameObject.activeSelf);
+		Commands.Run("click Main.OnRestart");
+		Commands.Wait(0.1f);
+		Assert.Equal(3, Application.loadedLevel);
+		Assert.Equal(1.1f, Time.timeScale);
+		Assert.Single(GameObject.FindGameObjectsWithTag("Music"));
+		Assert.NotSame(main, GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Main>());
+		Commands.Run("click Main.OnPause");
+		Commands.Run("click Main.OnQuit");
+		Commands.Run("click Main.OnYes");
+		Host.Frame();
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.Equal(1.1f, Time.timeScale);
+		Commands.Wait(0.1f);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Music"));
+	}
+
+	[Fact]
+	public void TheVideoPaysOnceARunAndTheSecondGameShowsAnInterstitial()
+	{
+		var log = new List<string>();
+		Keys();
+		PlayerPrefs.SetInt("GamesPlayed", 1);
+		PlayerPrefs.SetInt("LastAd", DateTime.Now.Hour * 3600 + DateTime.Now.Minute * 60 + DateTime.Now.Second - 200);
+		var main = Chase();
+		Host.Log = log.Add;
+		Commands.Wait(1);
+		main.pcs.hp = -1;
+		Commands.Wait(1.5f);
+		Host.Log = Console.WriteLine;
+		Assert.Contains("Interstitial shown", log);
+		Assert.InRange(PlayerPrefs.GetInt("LastAd"), main.TimeInSeconds() - 2, main.TimeInSeconds());
+		var video = UI(5).GetChild(5);
+		Assert.True(video.gameObject.activeSelf);
+		int cash = PlayerPrefs.GetInt("Cash");
+		Commands.Run("click Main.OnVideoButton");
+		Assert.Equal(cash + 100, PlayerPrefs.GetInt("Cash"));
+		Assert.Equal("100 cash earned!", Text(video.GetChild(0)));
+		Assert.False(video.GetChild(1).gameObject.activeSelf);
+		Commands.Run("click Main.OnVideoButton");
+		Assert.Equal(cash + 100, PlayerPrefs.GetInt("Cash"));
+	}
+
+	[Fact]
+	public void TheFlatbedHandsOverOnItsFirstBustAndPickupsShowPlusN()
+	{
+		Keys("Flatbed");
+		PlayerPrefs.SetString("fbN", "Sedan");
+		var main = Chase();
+		Commands.Wait(2);
+		var flatbed = main.car;
+		var sedan = flatbed.transform.GetChild(flatbed.transform.childCount - 1).gameObject;
+		Assert.Equal("Sedan(Clone)", sedan.name);
+		Assert.True(Forward(main) > 20);
+		Assert.InRange((sedan.transform.position - flatbed.transform.position).magnitude, 2, 2.6f);
+
+		EasyObjectPool.instance.GetObjectFromPool("Coin", main.car.transform.position, Quaternion.identity);
+		Commands.Wait(0.1f);
+		Assert.Equal("+100", Text(UI(12)));
+		Assert.Equal(100, main.plusCash);
+
+		main.pcs.hp = -1;
+		Commands.Wait(2);
+		Assert.False(main.busted);
+		Assert.Same(sedan, main.car);
+		Assert.Null(sedan.transform.parent);
+		Assert.Equal("Ground", flatbed.tag);
+		Assert.True(Forward(main) > 20);
+
+		main.pcs.hp = -1;
+		Commands.Wait(1.5f);
+		Assert.True(main.busted);
+		Assert.True(UI(5).gameObject.activeSelf);
+		Assert.Equal(main.scoreB + 100, PlayerPrefs.GetInt("Cash"));
+	}
+
+	[Fact]
+	public void StarsRiseAtTheirThresholdsAndSetTheCopsAndTheScoreRate()
+	{
+		var main = Open();
+		// From the top down: a rise of one star hides the stars for a blink, and the counts with them.
+		foreach (var (score, stars, cops, bigCops, tanks) in new[] { (20526, 6, 5, 5, 2), (20525, 5, 4, 5, 1), (14026, 5, 4, 5, 1), (14025, 4, 4, 4, 0),
+			(7206, 4, 4, 4, 0), (3156, 3, 3, 3, 0), (3155, 2, 2, 2, 0), (1476, 2, 2, 2, 0), (1475, 1, 2, 0, 0) })
+		{
+			main.score = score;
+			Host.Frame();
+			Assert.Equal((stars, cops, bigCops, tanks), (main.stars, main.CopNeed, main.BigCopNeed, main.TankNeed));
+			// The next tick, with or without a crash's 15 in the same frame.
+			int delta, now, was;
+			do { was = main.score; now = main.stars; Host.Frame(); delta = main.score - was; } while (delta == 0 || delta == 15);
+			Assert.Contains(delta, new[] { 30 + 5 * now, 45 + 5 * now });
+		}
+	}
+
+	[Fact]
+	public void PayoutIsScoreTimesTheRateRoundedDownToFiveAndTheBusPaysFiveTimesOnce()
+	{
+		var main = Open("Bus");
+		float rate = main.scoreB;
+		Assert.InRange(rate, 0.0299f, 0.0801f);
+		Assert.Equal(500, main.coinB);
+		main.score = 1234;
+		main.OnBusted();
+		main.OnBusted();
+		Assert.Equal(Payout(rate, 1234) * 5, PlayerPrefs.GetInt("Cash"));
+		Assert.Equal("+" + Payout(rate, 1234) * 5 + " Cash", Text(UI(5).GetChild(4)));
+	}
+
+	[Fact]
+	public void BustedOnlyAfterTwoSecondsHeldAndSlow()
+	{
+		var main = Open();
+		Commands.Wait(1);
+		int Hold(int frames)
+		{
+			for (int i = 0; i < frames && !main.busted; i++) { main.playerLocked = true; main.carrb.velocity = Vector3.zero; Host.Frame(); if (main.busted) return i; }
+			return frames;
+		}
+		Assert.Equal(100, Hold(100));
+		Commands.Wait(0.5f);
+		Assert.False(main.busted);
+		int held = Hold(200);
+		Assert.InRange(held * 1.1f / 60, 2, 2.05f);
+	}
+
+	[Fact]
+	public void AWreckEndsTheRunAndFreezesTheScore()
+	{
+		var main = Open();
+		Commands.Wait(2);
+		main.pcs.hp = -1;
+		Host.Frame();
+		Assert.True(main.pcs.died);
+		Assert.True(main.busted);
+		string score = Text(UI(1));
+		Commands.Wait(3);
+		Assert.Equal(score, Text(UI(1)));
+		Assert.Equal(score.Replace("Score:", "New High Score!"), Text(UI(5).GetChild(1)));
+		Assert.True(main.car.transform.GetChild(9).GetComponent<MeshRenderer>().enabled);
+		Assert.True(main.car.transform.GetChild(8).gameObject.activeSelf);
+	}
 }
