@@ -66,15 +66,15 @@ public static partial class Scenes
 		return car;
 	}
 
-	/// <summary>A cop: a detector ahead on each side (the "r" one on the right) and a ground
-	/// trigger under it. Its drag sets its top speed: 60 for both kinds.</summary>
+	/// <summary>A cop: a detector ahead on each side (the "r" one on the right; layer 9 sees only
+	/// what stands in the way) and a ground trigger under it. Its drag sets its top speed: 60 for both kinds.</summary>
 	static GameObject Police(string name, float mass, float drag)
 	{
 		GameObject Off(GameObject go) { go.SetActive(false); return go; }
 		var cop = Make(name, "Police", 10, typeof(PoliceScript), typeof(Rigidbody),
 			Make("Body", typeof(MeshRenderer), Make("Siren", typeof(SirenScript), Make("Blue"), Off(Make("Red")))),
-			Make("Detector", "r", typeof(ObjectDetectorScript)).Box(1.5f, 1, 3, true).At(1.6f, 0.25f, 4),
-			Make("Detector", typeof(ObjectDetectorScript)).Box(1.5f, 1, 3, true).At(-1.6f, 0.25f, 4),
+			Make("Detector", "r", 9, typeof(ObjectDetectorScript)).Box(1.5f, 1, 3, true).At(1.6f, 0.25f, 4),
+			Make("Detector", 9, typeof(ObjectDetectorScript)).Box(1.5f, 1, 3, true).At(-1.6f, 0.25f, 4),
 			Make("GroundTrigger", typeof(PoliceGroundTriggerScript)).Box(1.6f, 0.4f, 3.5f, true).At(0, -0.75f, 0),
 			Make("-"), Make("Exploded", typeof(MeshRenderer)), Off(Make("Explosion")), Off(Make("Smoke")), Off(Make("Fire")));
 		cop.Box(2, 1.5f, 4.5f).GetComponent<Rigidbody>().mass = mass;

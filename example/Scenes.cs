@@ -16,6 +16,9 @@ public static partial class Scenes
 		// The project's layer matrix: layer 19 (stop triggers and "Stops") meets only 10, 16, 18, 19.
 		for (int i = 0; i < 32; i++)
 			if (i != 10 && i != 16 && i != 18 && i != 19) Physics.IgnoreLayerCollision(19, i);
+		// Layer 9, the cops' detectors, meets only what stands in a cop's way: 10, 11, 16, 18, 21.
+		for (int i = 0; i < 32; i++)
+			if (i != 10 && i != 11 && i != 16 && i != 18 && i != 21) Physics.IgnoreLayerCollision(9, i);
 		Host.RegisterScene(0, Splash);
 		Host.RegisterScene(1, Menu);
 		Host.RegisterScene(2, Garage);
