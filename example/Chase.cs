@@ -31,7 +31,9 @@ public static partial class Scenes
 	static bool carsMade;
 
 	/// <summary>The garage's 15 cars as Resources "Player Cars/name": the Bus and the Flatbed are
-	/// longer, the Tank is wider and heavier.</summary>
+	/// longer, the Tank is wider and heavier. At 180 the script's 9000 force with drag 1 reaches the
+	/// speed limit 36 in about 1.3 s and tops out near 49, above the limit with every speed upgrade.
+	/// The PoliceZone is tall enough to take the coins floating at 3.5.</summary>
 	static void PlayerCars()
 	{
 		if (carsMade) return;
@@ -100,7 +102,7 @@ public static partial class Scenes
 		shell.transform.GetChild(0).gameObject.SetActive(false);
 		shell.Box(0.4f, 0.4f, 1).GetComponent<Rigidbody>().isKinematic = true;
 		var s = shell.GetComponent<ShellScript>();
-		(s.speed, s.force, s.radius, s.upmod, s.rotating, s.desptime) = (60, 1500, 6, 600, 1, 300);
+		(s.speed, s.force, s.radius, s.upmod, s.desptime) = (60, 1500, 6, 600, 300);
 		return shell;
 	}
 }
