@@ -320,18 +320,27 @@ public class ChaseTests
 	[Fact]
 	public void BustedOnlyAfterTwoSecondsHeldAndSlow()
 	{
-		var main = Open();
-		Commands.Wait(1);
-		int Hold(int frames)
+		// Held as a cop holds the car, each frame; a slow car is one the test stops.
+		int Hold(Main main, int frames, bool slow)
 		{
-			for (int i = 0; i < frames && !main.busted; i++) { main.playerLocked = true; main.carrb.velocity = Vector3.zero; Host.Frame(); if (main.busted) return i; }
+			for (int i = 0; i < frames; i++)
+			{
+				main.playerLocked = true;
+				if (slow) main.carrb.velocity = Vector3.zero;
+				Host.Frame();
+				if (main.busted) return i;
+			}
 			return frames;
 		}
-		Assert.Equal(100, Hold(100));
-		Commands.Wait(0.5f);
-		Assert.False(main.busted);
-		int held = Hold(200);
-		Assert.InRange(held * 1.1f / 60, 2, 2.05f);
+		var main = Open();
+		Commands.Wait(1);
+		Assert.False(main.pal);
+		Assert.InRange(Hold(main, 200, true) * 1.1f / 60, 2, 2.05f);
+
+		main = Open();
+		Commands.Wait(1);
+		Assert.Equal(200, Hold(main, 200, false));
+		Assert.InRange(Hold(main, 200, true), 0, 1);
 	}
 
 	[Fact]
