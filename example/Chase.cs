@@ -25,6 +25,7 @@ public static partial class Scenes
 			("PoliceCar1Prefab", Asset(() => Police("PoliceCar1Prefab", 100, 1))), ("PoliceCar2Prefab", Asset(() => Police("PoliceCar2Prefab", 200, 0.5f))),
 			("TankPrefab", Asset(Tank)), ("ShellPrefab", Asset(Shell)),
 			("SkidPrefab", Asset(() => Make("Skid", typeof(SkidScript), typeof(TrailRenderer)))) }).ToArray());
+		WorldStart();
 	}
 
 	static (string, GameObject)[] chase;
