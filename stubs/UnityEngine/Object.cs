@@ -11,6 +11,9 @@ namespace UnityEngine
 	public class Object
 	{
 		internal bool destroyed;
+		static int made;
+		/// <summary>The order of making, which keeps every run of the same input the same.</summary>
+		internal readonly int id = ++made;
 		string objName = "";
 		public virtual string name { get => objName; set => objName = value; }
 
@@ -23,7 +26,7 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public override bool Equals(object o) => o is Object u ? this == u : o == null && !Alive(this);
-		public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+		public override int GetHashCode() => id;
 
 		public static Object Instantiate(Object original) => Instantiate(original, null, null);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate(original, null, null);

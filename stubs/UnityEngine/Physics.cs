@@ -177,7 +177,7 @@ namespace UnityEngine
 			foreach (var rb in moving) rb.Integrate(dt);
 			var list = ActiveColliders();
 			var body = list.ToDictionary(c => c, c => c.attachedRigidbody is Rigidbody r ? r.holder ?? r : null);
-			list.Sort((a, b) => a.min.x.CompareTo(b.min.x));
+			list.Sort((a, b) => a.min.x != b.min.x ? a.min.x.CompareTo(b.min.x) : a.id.CompareTo(b.id));
 			var now = new Dictionary<(Collider, Collider), bool>();
 			var events = new List<(Collider, Collider, bool, Vector3)>();
 			for (int i = 0; i < list.Count; i++)
@@ -192,7 +192,7 @@ namespace UnityEngine
 					float gap = trigger ? 0 : skin;
 					if (a.min.x > b.max.x + gap || b.min.x > a.max.x + gap || a.min.y > b.max.y + gap || b.min.y > a.max.y + gap || a.min.z > b.max.z + gap || b.min.z > a.max.z + gap) continue;
 					if (trigger && (a.min.x >= b.max.x || b.min.x >= a.max.x || a.min.y >= b.max.y || b.min.y >= a.max.y || a.min.z >= b.max.z || b.min.z >= a.max.z)) continue;
-					var key = a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a);
+					var key = a.id < b.id ? (a, b) : (b, a);
 					now[key] = trigger;
 					// As Unity reports it: the other body's velocity relative to this one (a falling ball sees it upward).
 					Vector3 rel = (rb ? rb.velocity : Vector3.zero) - (ra ? ra.velocity : Vector3.zero);
