@@ -8,7 +8,6 @@ public static partial class Scenes
 	/// pool; the player car comes from Resources "Player Cars/" + CN.</summary>
 	static void Chase()
 	{
-		GameObject Off(GameObject go) { go.SetActive(false); return go; }
 		PlayerCars();
 		var cam = Make("Main Camera", "MainCamera", typeof(Camera), typeof(Main));
 		cam.GetComponent<Camera>().orthographicSize = 23;
@@ -46,7 +45,6 @@ public static partial class Scenes
 	static GameObject PlayerCar(string name)
 	{
 		float width = name == "Tank" ? 3 : 2, length = name == "Bus" ? 8 : name == "Flatbed" ? 7 : name == "Tank" ? 6 : 4.5f;
-		GameObject Off(GameObject go) { go.SetActive(false); return go; }
 		var car = Make(name, "Player", 16, typeof(PlayerCarScript), typeof(Rigidbody),
 			Make("PoliceZone", typeof(PoliceTriggerScript)).Box(width + 3, 6, length + 3, true),
 			Make("Body", typeof(MeshRenderer)),
@@ -73,7 +71,6 @@ public static partial class Scenes
 	/// what stands in the way) and a ground trigger under it. Its drag sets its top speed: 60 for both kinds.</summary>
 	static GameObject Police(string name, float mass, float drag)
 	{
-		GameObject Off(GameObject go) { go.SetActive(false); return go; }
 		var cop = Make(name, "Police", 10, typeof(PoliceScript), typeof(Rigidbody),
 			Make("Body", typeof(MeshRenderer), Make("Siren", typeof(SirenScript), Make("Blue"), Off(Make("Red")))),
 			Make("Detector", "r", 9, typeof(ObjectDetectorScript)).Box(1.5f, 1, 3, true).At(1.6f, 0.25f, 4),
@@ -99,8 +96,7 @@ public static partial class Scenes
 
 	static GameObject Shell()
 	{
-		var shell = Make("Shell", typeof(ShellScript), typeof(MeshRenderer), typeof(Rigidbody), Make("Explosion"));
-		shell.transform.GetChild(0).gameObject.SetActive(false);
+		var shell = Make("Shell", typeof(ShellScript), typeof(MeshRenderer), typeof(Rigidbody), Off(Make("Explosion")));
 		shell.Box(0.4f, 0.4f, 1).GetComponent<Rigidbody>().isKinematic = true;
 		var s = shell.GetComponent<ShellScript>();
 		(s.speed, s.force, s.radius, s.upmod, s.desptime) = (60, 1500, 6, 600, 300);

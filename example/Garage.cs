@@ -7,7 +7,6 @@ public static partial class Scenes
 	/// along -x from (45, 1.8, -13); the camera stands distance 198 off it), and its UI.</summary>
 	static void Garage()
 	{
-		GameObject Off(GameObject go) { go.SetActive(false); return go; }
 		GameObject Upgrade(string name) => Ui(name, Label("Text", name), Ui("Slider", typeof(Slider), Ui("Fill")), Ui("Button", Label("Text", "")));
 
 		// Placed where ParkingMain puts it for car 1; the platform stands under car 1.

@@ -49,6 +49,13 @@ public static partial class Scenes
 		return go;
 	}
 
+	/// <summary>The object, made inactive, as it stands in the scene until a script shows it.</summary>
+	public static GameObject Off(GameObject go)
+	{
+		go.SetActive(false);
+		return go;
+	}
+
 	public static GameObject Label(string name, string text)
 	{
 		var go = Ui(name, typeof(Text));
