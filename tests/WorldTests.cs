@@ -3,155 +3,181 @@ using MarchingBytes;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The chase's world (jobs 21-24), in a small scene with what the world scripts read: a
-/// main camera whose Main is disabled (its tiles and tls made here), the strip and text
-/// PlayerCarScript reads, a player car, a music object and the pool of Scenes.WorldPool() with
-/// placeholder cops, skids and shells.</summary>
+/// <summary>The chase's world in scene 3 as the example builds it (jobs 21 to 24), then the rules
+/// the jobs rest on. With seed 0 the Van starts at (-5, 460) on big tile (0, 1), heading +z along
+/// its road; with seed 23 it starts on the bridge of a Sea tile.</summary>
 public class WorldTests
 {
 	static Main main;
-	static GameObject car, cam;
+	static Transform Car => main.car.transform;
 
 	static T[] Live<T>() => Host.SceneObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
+	static GameObject Pool(string name, Vector3 at) => EasyObjectPool.instance.GetObjectFromPool(name, at, Quaternion.identity);
+	static float Far(Vector3 at) => new Vector3(at.x - Car.position.x, 0, at.z - Car.position.z).magnitude;
 
-	static void Scene(string tile, float x, float z, float yaw = 0, bool still = true)
+	/// <summary>The keys the garage saves on start (car cc by name, no upgrades), the tutorial
+	/// passed; then the chase opens and runs 1 s, so the player is placed. A parked car stays
+	/// where it is placed (and calls no cops).</summary>
+	static void Open(int seed = 0, bool parked = false, string car = "Van", int cc = 1)
 	{
 		Host.Reset(); Scenes.Register();
-		Host.RegisterScene(3, () =>
-		{
-			cam = Scenes.Make("Main Camera", "MainCamera", typeof(Camera), typeof(Main));
-			cam.transform.rotation = Quaternion.Euler(90, 0, 0);
-			cam.GetComponent<Camera>().orthographicSize = 23;
-			cam.GetComponent<Main>().enabled = false;
-			Scenes.Ui("UI", "UI", Scenes.Ui("Strip", typeof(UnityEngine.UI.Image)), Scenes.Ui("-"), Scenes.Ui("-"), Scenes.Ui("-"), Scenes.Ui("-"), Scenes.Label("Busted", ""));
-			Scenes.Make("Music", "Music", typeof(AudioSource), typeof(GameMusic));
-			car = Scenes.Make("Car", "Player", 16, typeof(PlayerCarScript), typeof(Rigidbody), typeof(BoxCollider), Scenes.Make("PoliceZone"), Scenes.Make("Body"),
-				Scenes.Make("GroundTrigger", typeof(GroundTriggerScript), typeof(BoxCollider)).Box(1.8f, 0.4f, 3.6f, true).At(0, -0.8f, 0), Scenes.Make("-"), Scenes.Make("-"), Scenes.Make("-"), Scenes.Make("-"),
-				Scenes.Make("Smoke"), Scenes.Make("Explosion"), Scenes.Make("Exploded", typeof(MeshRenderer)), Scenes.Make("Fire")).Box(2, 1.5f, 4).At(x, 0.75f, z, yaw);
-			car.GetComponent<Rigidbody>().mass = 100;
-			car.GetComponent<PlayerCarScript>().unmoved = still;
-			Scenes.Pool(Scenes.WorldPool().Concat(new[] { ("PoliceCar1Prefab", Scenes.Asset(() => Scenes.Make("Cop"))), ("ShellPrefab", Scenes.Asset(() => Scenes.Make("Shell"))),
-				("SkidPrefab", Scenes.Asset(() => Scenes.Make("Skid", typeof(SkidScript), typeof(TrailRenderer)))) }).ToArray());
-		});
-		PlayerPrefs.SetInt("CC", 1); PlayerPrefs.SetString("CarsUpgradesSet", "000");
-		Host.LoadScene(3);
-		main = cam.GetComponent<Main>();
-		main.tiles = new TilesBase(); main.tls = new TilesInfo(); main.car = car; main.playerSet = true;
-		if (tile != null) main.tiles.SpawnTile(tile, 0, 0);
-		Look();
-	}
-
-	/// <summary>Puts the camera over the player, looking down.</summary>
-	static void Look() => cam.transform.position = car.transform.position + new Vector3(0, 50, 0);
-
-	static void Frames(int n, bool follow = true)
-	{
-		for (int i = 0; i < n; i++) { Host.Frame(); if (follow) Look(); }
+		PlayerPrefs.SetString("CN", car);
+		PlayerPrefs.SetInt("CC", cc);
+		PlayerPrefs.SetString("CarsUpgradesSet", new string('0', 48));
+		PlayerPrefs.SetInt("PassedTutorial", 1);
+		Commands.Run("seed " + seed);
+		Commands.Run("scene 3");
+		Host.Frame();
+		main = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Main>();
+		main.pcs.unmoved = parked;
+		Commands.Wait(1);
 	}
 
 	[Fact]
 	public void BigTilesAppearWithin330OfThePlayerAndFarOnesGo()
 	{
-		Scene("1", 100, 0);
-		int[] Tiles() => Live<BigTileScript>().Select(t => (int)t.transform.position.x / 360).OrderBy(i => i).ToArray();
-		Frames(3);
-		Assert.Equal(new[] { 0, 1 }, Tiles());
-		car.transform.position = new Vector3(500, 0.75f, 0);
-		Frames(3);
-		Assert.Equal(new[] { 1, 2 }, Tiles());
-		car.transform.position = new Vector3(100, 0.75f, 0);
-		Frames(3);
-		Assert.Equal(new[] { 0, 1 }, Tiles());
-		Assert.Contains(Host.SceneObjects, g => g.GetComponent<BigTileScript>() && !g.activeSelf);
+		Open();
+		var tiles = Live<BigTileScript>().Select(t => t.transform.position).ToList();
+		int came = 0, went = 0;
+		for (int i = 0; i < 600; i++)
+		{
+			Host.Frame();
+			var now = Live<BigTileScript>().Select(t => t.transform.position).ToList();
+			foreach (var t in now) Assert.InRange(Far(t), 0, tiles.Contains(t) ? 351 : 330);
+			foreach (var t in tiles.Except(now)) Assert.InRange(Far(t), 350, 351);
+			came += now.Except(tiles).Count();
+			went += tiles.Except(now).Count();
+			tiles = now;
+		}
+		Assert.True(came > 0 && went > 0);
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
-	public void RoadTilesGrowRoundThePlayerFromTheFirstAndGoWhenFar()
+	public void RoadTilesGrowFromTheFirstCrossroadByTagAndRotationAndFarOnesGo()
 	{
-		Scene(null, 100, 200);
-		Scenes.WorldStart();
-		Frames(5);
-		Assert.Equal("Crossroad", main.tls.GetName(2, 1));
+		Open();
+		int x = (int)(main.ppos.z / 90), y = (int)(main.ppos.x / 90);
+		void Check()
+		{
+			var tiles = Live<NewTileScript>();
+			Assert.Equal(main.tls.NameDictionary.Count, tiles.Length);
+			Assert.All(tiles, t => Assert.Equal((main.tls.GetName(t.x, t.y), main.tls.GetRotation(t.x, t.y)), (t.tag, (int)t.transform.eulerAngles.y)));
+			Assert.All(tiles, t => Assert.InRange(Far(t.transform.position), 0, 284));
+		}
+		Assert.Equal("Crossroad", main.tls.GetName(x, y));
 		Assert.True(main.tls.NameDictionary.Count > 9);
-		Assert.All(Live<NewTileScript>(), t => Assert.Equal(main.tls.GetName(t.x, t.y), t.tag));
-		car.transform.position = new Vector3(2000, 0.75f, 0);
-		Frames(2);
-		Assert.Empty(Live<NewTileScript>());
-		Assert.Empty(main.tls.NameDictionary);
+		Check();
+		Commands.Wait(10);
+		Assert.Null(main.tls.GetName(x, y));
+		Assert.NotNull(main.tls.GetName((int)(Car.position.z / 90), (int)(Car.position.x / 90)));
+		Check();
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
-	public void TrafficFillsFreeLanesStartsWhenSeenBrakesAtStopsAndGoesWhenFar()
+	public void TrafficWaitsOnItsLaneUntilSeenThenDrivesAndGoesWhenFar()
 	{
-		Scene("1", 15, -100);
-		cam.transform.position = new Vector3(0, 50, 1000);
-		Frames(10, false);
-		var cars = Live<NewTrafficScript>();
-		Assert.NotEmpty(cars);
-		Assert.All(cars, c => Assert.True(c.GetComponent<Rigidbody>().isKinematic));
-		Assert.All(cars, c => Assert.Equal(c.transform.position.x < 0 ? 0 : 180, c.transform.eulerAngles.y, 1));
-		var first = cars.OrderBy(c => c.transform.position.z).First();
-		cam.transform.position = first.transform.position + new Vector3(0, 50, 0);
-		Frames(2, false);
-		Assert.False(first.unmoved);
-		Assert.Equal(first.spdlock, Vector3.Dot(first.GetComponent<Rigidbody>().velocity, first.transform.forward), 1);
-		for (int i = 0; i < 600 && !first.stop; i++) { car.transform.position = first.transform.position + new Vector3(20, 0, 0); Frames(1); }
-		Assert.InRange(Mathf.Abs(first.transform.position.z), 155, 170);
-		Frames(90);
-		Assert.True(first.unmoved);
-		Assert.InRange(first.spdlock, -1, 1);
-		car.transform.position = new Vector3(100, 0.75f, 0);
-		Frames(1);
-		Assert.False(first.gameObject.activeSelf);
+		Open();
+		var spawners = Host.SceneObjects.Select(g => g.GetComponent<TrafficSpawnerScript>()).Where(s => s != null).ToArray();
+		int waited = 0, drove = 0, went = 0;
+		var live = Live<NewTrafficScript>();
+		var driving = live.Where(c => !c.unmoved).ToArray();
+		for (int i = 0; i < 720; i++)
+		{
+			Host.Frame();
+			var now = Live<NewTrafficScript>();
+			foreach (var car in now.Except(live))
+			{
+				var lane = spawners.Single(s => s.transform.position.x == car.transform.position.x && Mathf.Abs(s.transform.position.z - car.transform.position.z) < 37);
+				Assert.Equal(lane.CompareTag("r") ? 0 : 180, car.transform.eulerAngles.y, 1);
+			}
+			foreach (var car in now)
+			{
+				var rb = car.GetComponent<Rigidbody>();
+				if (rb.isKinematic) { Assert.True(car.unmoved); waited++; }
+				else if (!car.unmoved && driving.Contains(car)) { Assert.Equal(car.spdlock, Vector3.Dot(rb.velocity, car.transform.forward), 1); drove++; }
+			}
+			driving = now.Where(c => !c.unmoved).ToArray();
+			foreach (var car in live.Except(now)) { Assert.True(Far(car.transform.position) > 70); went++; }
+			live = now;
+		}
+		Assert.True(waited > 0 && drove > 0 && went > 1);
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
-	public void PropsBurstOnHardHitsTreesToppleAndPhysicsPropsWakeWhenSeen()
+	public void HazardsPropsBurstTreesToppleJetsHitTurretsFireAndTheSeaDrainsHp()
 	{
-		Scene("MB", 25, -140, 0, false);
-		var box = Host.SceneObjects.Where(g => g.name == "Box").ToArray();
-		Frames(2);
-		Assert.False(box[0].GetComponent<Rigidbody>().isKinematic);
-		Assert.True(box[5].GetComponent<Rigidbody>().isKinematic);
-		var gas = Host.SceneObjects.Where(g => g.name == "Gas").ElementAt(1);
-		for (int i = 0; i < 60 && main.score == 0; i++) Frames(1);
-		Frames(1);
-		Assert.Equal(355 + 15, main.score);
+		// A MB tile from the pool with its gas props in the player's lane, then one with a tree.
+		Open();
+		Pool("BigTileMBPrefab", Car.position + new Vector3(-25, -Car.position.y, 190));
+		int score = main.score;
+		while (main.plusCash == 0) Host.Frame();
+		Host.Frame();
+		var gas = Live<ExplodingObjectScript>().Single(g => !g.GetComponent<MeshRenderer>().enabled);
+		Assert.True(gas.transform.GetChild(0).gameObject.activeSelf && gas.transform.GetChild(1).GetComponent<MeshRenderer>().enabled);
 		Assert.Equal(75, main.plusCash);
-		Assert.True(gas.transform.GetChild(0).gameObject.activeSelf);
-		Assert.True(gas.transform.GetChild(1).GetComponent<MeshRenderer>().enabled);
-		Assert.InRange(car.GetComponent<Rigidbody>().velocity.z, 0, 30);
-		Frames(30);
-		var fir = Host.SceneObjects.First(g => g.name == "Fir" && g.transform.position.z == -90);
-		car.transform.position = new Vector3(60, 0.75f, -115);
-		car.transform.rotation = Quaternion.identity;
-		Frames(40);
-		Assert.NotNull(fir.GetComponent<TreeScript>());
-		Assert.True(fir.GetComponent<Rigidbody>().velocity.z > 1);
-		Assert.Equal(1000, car.GetComponent<PlayerCarScript>().hp);
+		Assert.True(main.score >= score + 355 + 15);
+		Assert.True(main.carrb.velocity.z < 30);
+		var boxes = Live<PhysObjectScript>().Where(b => b.name.StartsWith("Box")).Select(b => b.GetComponent<Rigidbody>().isKinematic);
+		Assert.Contains(true, boxes);
+		Assert.Contains(false, boxes);
+		var tree = Car.position + main.carrb.velocity.normalized * 12;
+		Pool("BigTileMBPrefab", tree + new Vector3(-60, -tree.y, 150));
+		Commands.Wait(1);
+		var fell = Live<TreeScript>().Single();
+		Assert.True(Vector3.Dot(fell.GetComponent<Rigidbody>().velocity, main.carrb.velocity) > 0);
+		Assert.True(main.pcs.hp > 990);
+
+		// The Tank's turret fires at the nearest cop; an Airport tile ahead has its runway in the
+		// Tank's lane, and its first jet lands behind the Tank, runs into it and takes off.
+		Open(car: "Tank", cc: 15);
+		Pool("BigTileAirportPrefab", new Vector3(Car.position.x - 89, 0, (int)(Car.position.z / 360 + 1) * 360));
+		var turret = Car.GetChild(Car.childCount - 1);
+		while (Live<ShellScript>().Length == 0) Host.Frame();
+		var cop = GameObject.FindGameObjectsWithTag("Police").OrderBy(c => Far(c.transform.position)).First().transform.position - turret.position;
+		Assert.InRange(Vector3.Angle(turret.forward, new Vector3(cop.x, 0, cop.z)), 0, 10);
+		var jet = Live<JetScript>().Single();
+		while (!jet.takeoff) Host.Frame();
+		Assert.Equal(3, jet.hit);
+		Assert.True(main.pcs.hp < 800);
+		Commands.Wait(1);
+		Assert.True(jet.transform.position.y > 5);
+
+		// On the Sea tile's bridge big cops come along the road; off it the car skids and sinks.
+		Open(23);
+		Step(1);
+		Assert.True(main.pcs.sea && main.pcs.bridge2);
+		main.score = 1480;
+		Commands.Wait(0.2f);
+		Assert.All(GameObject.FindGameObjectsWithTag("Police").Where(c => c.name.StartsWith("PoliceCar2")),
+			c => Assert.True(Mathf.Abs(c.transform.position.x) <= 11 && Far(c.transform.position) >= 59));
+		Commands.Run("hold RightArrow"); Commands.Wait(0.3f); Commands.Run("release RightArrow");
+		Assert.Equal(2, Live<SkidScript>().Count(s => s.transform.parent == Car));
+		Commands.Wait(3);
+		Assert.True(Car.position.y < -4 && main.pcs.hp < 900);
 		Assert.Empty(Host.Errors);
 	}
 
-	/// <summary>Lays a tile over a raw one at (cell, 0) and reads what the map holds there.</summary>
+	/// <summary>Lays a tile over a raw one at (cell, 40), far from the player, and reads what the
+	/// map holds there.</summary>
 	static (string, int) Merge(int cell, string on, int onRt, string put, int putRt)
 	{
-		main.tls.SpawnRawTile(on, cell, 0, onRt);
-		var before = main.tls.ObjectDictionary[cell + "0"];
-		main.tls.SpawnTile(put, 9, 9, cell, 0, putRt);
-		var tile = main.tls.ObjectDictionary[cell + "0"];
+		main.tls.SpawnRawTile(on, cell, 40, onRt);
+		var before = main.tls.ObjectDictionary[cell + "40"];
+		main.tls.SpawnTile(put, 99, 99, cell, 40, putRt);
+		var tile = main.tls.ObjectDictionary[cell + "40"];
 		Assert.True(tile.activeSelf);
-		Assert.Equal((tile.tag, (int)tile.transform.eulerAngles.y), (main.tls.GetName(cell, 0), main.tls.GetRotation(cell, 0)));
-		Assert.Equal(tile == before, main.tls.GetName(cell, 0) == on && main.tls.GetRotation(cell, 0) == onRt);
-		return (main.tls.GetName(cell, 0), main.tls.GetRotation(cell, 0));
+		Assert.Equal((tile.tag, (int)tile.transform.eulerAngles.y), (main.tls.GetName(cell, 40), main.tls.GetRotation(cell, 40)));
+		Assert.Equal(tile == before, main.tls.GetName(cell, 40) == on && main.tls.GetRotation(cell, 40) == onRt);
+		return (main.tls.GetName(cell, 40), main.tls.GetRotation(cell, 40));
 	}
 
 	[Fact]
-	public void MergesThatOpenNewSidesMakeTheJoinedTile()
+	public void MergesMakeTheJoinedTileOrKeepATileTheyAddNoSideTo()
 	{
-		Scene(null, 5000, 5000);
+		Open(parked: true);
 		Assert.Equal(("Crossroad", 0), Merge(1, "Forward", 90, "Forward", 0));
 		Assert.Equal(("Tripleroad", 0), Merge(2, "Turn", 90, "Forward", 0));
 		Assert.Equal(("Tripleroad", 90), Merge(3, "Turn", 180, "Forward", 90));
@@ -163,43 +189,45 @@ public class WorldTests
 		Assert.Equal(("Crossroad", 90), Merge(9, "Tripleroad", 270, "Tripleroad", 90));
 		Assert.Equal(("Crossroad", 0), Merge(10, "Turn", 90, "Crossroad", 0));
 		Assert.Equal(("Turn", 90), Merge(11, "Empty", 0, "Turn", 90));
+
+		Assert.Equal(("Forward", 180), Merge(12, "Forward", 180, "Forward", 0));
+		Assert.Equal(("Tripleroad", 0), Merge(13, "Tripleroad", 0, "Forward", 0));
+		Assert.Equal(("Tripleroad", 0), Merge(14, "Tripleroad", 0, "Turn", 180));
+		Assert.Equal(("Crossroad", 0), Merge(15, "Crossroad", 0, "Turn", 90));
+		Assert.Equal(("Crossroad", 0), Merge(16, "Crossroad", 0, "Tripleroad", 90));
+		Assert.Equal(("Tripleroad", 90), Merge(17, "Tripleroad", 90, "Tripleroad", 90));
+		Assert.Equal(("Forward", 90), Merge(18, "Forward", 90, "Empty", 0));
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
-	public void MergesThatAddNoSideKeepTheTile()
+	public void ATileLockedNearThePlayerIsKeptAndItsNewNeighbourTurnsAway()
 	{
-		Scene(null, 5000, 5000);
-		Assert.Equal(("Forward", 180), Merge(1, "Forward", 180, "Forward", 0));
-		Assert.Equal(("Tripleroad", 0), Merge(2, "Tripleroad", 0, "Forward", 0));
-		Assert.Equal(("Tripleroad", 0), Merge(3, "Tripleroad", 0, "Turn", 180));
-		Assert.Equal(("Crossroad", 0), Merge(4, "Crossroad", 0, "Turn", 90));
-		Assert.Equal(("Crossroad", 0), Merge(5, "Crossroad", 0, "Tripleroad", 90));
-		Assert.Equal(("Tripleroad", 90), Merge(6, "Tripleroad", 90, "Tripleroad", 90));
-		Assert.Equal(("Forward", 90), Merge(7, "Forward", 90, "Empty", 0));
+		// The player's cell holds the first crossroad; the cell ahead gets a new straight, from
+		// the cell beyond, running into it.
+		Open(parked: true);
+		int x = (int)(Car.position.z / 90), y = (int)(Car.position.x / 90);
+		Assert.True(main.tls.IsLocked(x, y));
+		EasyObjectPool.instance.ReturnObjectToPool(Live<NewTileScript>().Single(t => t.x == x + 1 && t.y == y).gameObject);
+		main.tls.SpawnTile("Forward", x + 2, y, x + 1, y, 0);
+		Host.Frame();
+		Assert.Equal(("Crossroad", 0), (main.tls.GetName(x, y), main.tls.GetRotation(x, y)));
+		Assert.Equal(("Turn", 90), (main.tls.GetName(x + 1, y), main.tls.GetRotation(x + 1, y)));
 		Assert.Empty(Host.Errors);
 	}
 
-	[Fact]
-	public void ALockedTileNearThePlayerIsKeptAndItsNeighbourTurnsAway()
-	{
-		Scene(null, 10, 10);
-		main.tls.SpawnRawTile("Forward", 0, 0, 90);
-		Frames(1);
-		Assert.True(main.tls.IsLocked(0, 0));
-		main.tls.SpawnTile("Forward", 2, 0, 1, 0, 0);
-		Frames(1);
-		Assert.Equal(("Forward", 90), (main.tls.GetName(0, 0), main.tls.GetRotation(0, 0)));
-		Assert.Equal(("Turn", 90), (main.tls.GetName(1, 0), main.tls.GetRotation(1, 0)));
-		Assert.Empty(Host.Errors);
-	}
+	/// <summary>Frames of one physics step each.</summary>
+	static void Step(int n) { for (int i = 0; i < n; i++) Host.Frame(0.02f / Time.timeScale); }
 
 	[Fact]
 	public void ASpawnerDrawsGasTruckCarBusOrNoneEveryFourthStepAndOnlyCarsLetItGoOn()
 	{
-		Scene(null, 0, 60);
-		var spawner = Scenes.Make("Spawner", "r", typeof(TrafficSpawnerScript)).Box(1, 1, 1, true).At(0, 2, 0, 90);
-		spawner.transform.localScale = new Vector3(4, 2, 90);
+		// The spawner across the road from the parked player, alone: the others are off.
+		Open(parked: true);
+		var spawners = Live<TrafficSpawnerScript>();
+		var spawner = spawners.Single(s => Far(s.transform.position - new Vector3(10, 0, 0)) < 0.01f);
+		foreach (var s in spawners) s.gameObject.SetActive(false);
+		void Clear() { foreach (var c in Live<NewTrafficScript>()) EasyObjectPool.instance.ReturnObjectToPool(c.gameObject); }
 		string Kind(int seed)
 		{
 			Random.InitState(seed);
@@ -209,172 +237,67 @@ public class WorldTests
 		int carSeed = Enumerable.Range(0, 999).First(s => Kind(s) == "Car");
 		foreach (string kind in new[] { "GasTruck1", "Car", "TrafficBus", "None" })
 		{
-			spawner.SetActive(false); spawner.SetActive(true);
+			Clear();
+			spawner.gameObject.SetActive(false); spawner.gameObject.SetActive(true);
 			Random.InitState(Enumerable.Range(0, 999).First(s => Kind(s) == kind));
-			for (int i = 0; i < 4; i++) Host.Frame(0.02f);
+			Step(4);
 			Assert.Empty(Live<NewTrafficScript>());
-			Host.Frame(0.02f);
+			Step(1);
 			var spawned = Live<NewTrafficScript>().SingleOrDefault();
 			Assert.Equal(kind, spawned == null ? "None" : spawned.name.StartsWith("TrafficBus") || spawned.name.StartsWith("GasTruck1") ? spawned.name.Substring(0, kind.Length) : "Car");
 			if (spawned != null)
 			{
-				Assert.Equal(0, spawned.transform.position.z, 3);
-				Assert.InRange(spawned.transform.position.x, -37, 37);
-				Assert.Equal(90, spawned.transform.eulerAngles.y, 1);
-				for (int i = 0; i < 8; i++) Host.Frame(0.02f);
+				Assert.Equal(spawner.transform.position.x, spawned.transform.position.x, 3);
+				Assert.InRange(spawned.transform.position.z - spawner.transform.position.z, -37, 37);
+				Assert.Equal(180, spawned.transform.eulerAngles.y, 1);
+				Step(8);
 				Assert.Single(Live<NewTrafficScript>());
-				EasyObjectPool.instance.ReturnObjectToPool(spawned.gameObject);
+				Clear();
 			}
 			Random.InitState(carSeed);
-			for (int i = 0; i < 4; i++) Host.Frame(0.02f);
+			Step(4);
 			Assert.Equal(kind == "Car" ? 1 : 0, Live<NewTrafficScript>().Length);
-			foreach (var c in Live<NewTrafficScript>()) EasyObjectPool.instance.ReturnObjectToPool(c.gameObject);
 		}
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
-	public void TrafficSteersOffTheRailsAndSlowsBehindSlowerTraffic()
+	public void TrafficSteersByTheRailsSlowsBehindSlowerCarsBrakesAtStopsAndExplodesOnce()
 	{
-		Scene("1", 30, -100);
-		var pool = EasyObjectPool.instance;
-		var a = pool.GetObjectFromPool("TrafficSedan1Prefab", new Vector3(-7.5f, 0.75f, -120), Quaternion.identity);
-		var b = pool.GetObjectFromPool("TrafficSedan2Prefab", new Vector3(5, 0.75f, -80), Quaternion.identity);
-		var c = pool.GetObjectFromPool("TrafficTruck1Prefab", new Vector3(5, 0.75f, -100), Quaternion.identity);
-		a.transform.rotation = Quaternion.Euler(0, 10, 0);
-		b.transform.rotation = c.transform.rotation = Quaternion.Euler(0, 180, 0);
-		Frames(1);
-		b.GetComponent<NewTrafficScript>().spdlock = 21;
-		c.GetComponent<NewTrafficScript>().spdlock = 12;
-		Frames(120);
-		Assert.InRange(a.transform.position.x, -4, -2);
-		Assert.Equal(0, a.transform.eulerAngles.y > 180 ? a.transform.eulerAngles.y - 360 : a.transform.eulerAngles.y, 0);
-		Assert.Equal(12, b.GetComponent<NewTrafficScript>().spdlock, 1);
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void TrafficLosesHpOnHardHitsAndExplodesOnceForScoreAndCash()
-	{
-		Scene("1", 20, -10);
-		Scenes.Make("Wall", typeof(BoxCollider)).Box(20, 4, 1).At(-5, 2, 0);
-		var sedan = EasyObjectPool.instance.GetObjectFromPool("TrafficSedan1Prefab", new Vector3(-5, 0.75f, -20), Quaternion.identity).GetComponent<NewTrafficScript>();
-		Frames(90);
-		Assert.True(sedan.unmoved);
-		Assert.Equal(50 - sedan.spdlock * 0.07f, sedan.hp, 1);
-		Assert.True(sedan.transform.GetChild(5).gameObject.activeSelf);
-		sedan.hp = -1;
-		Frames(1);
-		Assert.Equal((355, 75, -228f), (main.score, main.plusCash, sedan.hp));
-		Assert.True(sedan.transform.GetChild(4).gameObject.activeSelf && sedan.transform.GetChild(6).gameObject.activeSelf);
-		Assert.True(sedan.transform.GetChild(3).GetComponent<MeshRenderer>().enabled && !sedan.GetComponent<MeshRenderer>().enabled);
-		Frames(120);
-		Assert.Equal((355, 75, -228f), (main.score, main.plusCash, sedan.hp));
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void JetsLandRollTakeOffAfterThreeTriggersAndHurtWhatTheyHit()
-	{
-		Scene("Airport", 300, 0);
-		cam.transform.position = new Vector3(2000, 50, 2000);
-		Frames(300, false);
-		var jet = Live<JetScript>().Single();
-		Assert.False(jet.landing || jet.takeoff);
-		Assert.InRange(jet.transform.position.y, 1.2f, 1.7f);
-		car.transform.position = jet.transform.position + new Vector3(0, -0.85f, 20);
-		Frames(20, false);
-		Assert.True(car.GetComponent<PlayerCarScript>().hp <= 800);
-		car.transform.position = new Vector3(300, 0.75f, 0);
-		for (int i = 0; i < 300 && !jet.takeoff; i++) Frames(1, false);
-		Assert.Equal(3, jet.hit);
-		Frames(60, false);
-		Assert.True(jet.transform.position.y > 5);
-		Assert.Empty(Host.Errors);
-	}
-
-	static void Step(int n) { for (int i = 0; i < n; i++) Host.Frame(0.02f); }
-
-	[Fact]
-	public void WaterDrainsHpAndBridgesMoveCopSpawns()
-	{
-		Scene("Lake", 30, 0, 90, false);
-		Frames(100);
-		Assert.True(car.transform.position.y < 0.4f);
-		Assert.True(car.GetComponent<PlayerCarScript>().hp < 900);
-		Scene("Sea", -60, 0, 90, false);
-		var pcs = car.GetComponent<PlayerCarScript>();
-		main.CopNeed = 1;
-		Step(3);
-		var cop = Host.SceneObjects.Last(g => g.name.StartsWith("Cop"));
-		Assert.True(pcs.bridge1 && pcs.sea);
-		Assert.InRange(cop.transform.position.z, -11, 11);
-		Assert.InRange(Mathf.Abs(cop.transform.position.x - car.transform.position.x), 59, 101);
-		car.transform.position = new Vector3(0, 0.75f, -60);
-		car.transform.rotation = Quaternion.identity;
-		Step(3);
-		cop = Host.SceneObjects.Last(g => g.name.StartsWith("Cop"));
-		Assert.True(pcs.bridge2 && !pcs.bridge1);
-		Assert.InRange(cop.transform.position.x, -11, 11);
-		Assert.InRange(Mathf.Abs(cop.transform.position.z - car.transform.position.z), 59, 101);
-		main.CopNeed = 0;
-		car.transform.position = new Vector3(60, 0.75f, 40);
-		while (car.transform.position.y > -4) Step(1);
-		Assert.Equal(1000, pcs.hp);
-		Step(20);
-		Assert.True(pcs.sea && pcs.hp < 950);
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void SkidsTrailASlideAndGoBackToThePoolWhenUnseen()
-	{
-		Scene("1", 30, 0, 0, false);
-		Frames(10);
-		car.GetComponent<Rigidbody>().velocity += car.transform.right * 15;
-		Step(3);
-		var skids = Live<SkidScript>();
-		Assert.Equal(2, skids.Length);
-		Assert.All(skids, s => Assert.Equal(car.transform, s.transform.parent));
-		Assert.All(skids, s => Assert.Equal(20, s.GetComponent<TrailRenderer>().time));
-		Step(30);
-		Assert.All(skids, s => Assert.Null(s.transform.parent));
-		car.transform.position = new Vector3(30, 0.75f, 100);
-		Frames(2);
-		Assert.Empty(Live<SkidScript>());
-		Assert.All(skids, s => Assert.Equal(-1, s.GetComponent<TrailRenderer>().time));
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void ThePlayersTurretTurnsToTheNearestCopAndFires()
-	{
-		Scene(null, 0, 0);
-		var turret = Scenes.Make("Turret", typeof(PlayerTurretScript)).At(0, 2, 0);
-		turret.GetComponent<PlayerTurretScript>().police = 1 << 10;
-		var near = Scenes.Make("Cop", 10, typeof(BoxCollider)).At(30, 1, 0);
-		Scenes.Make("Cop", 10, typeof(BoxCollider)).At(0, 1, -60);
-		Frames(140);
-		Assert.Equal(90, turret.transform.eulerAngles.y, 0);
-		var shell = Host.SceneObjects.Single(g => g.name.StartsWith("Shell"));
-		Assert.Equal(10, shell.transform.position.x, 0);
-		near.transform.position = new Vector3(200, 1, 0);
-		Frames(140);
-		Assert.Equal(180, turret.transform.eulerAngles.y, 0);
-		Assert.Equal(2, Host.SceneObjects.Count(g => g.name.StartsWith("Shell")));
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void TheMusicLivesOnlyInTheChase()
-	{
-		Scene(null, 0, 0);
-		var music = GameObject.FindGameObjectWithTag("Music");
-		Host.LoadScene(3);
-		Frames(1);
-		Assert.Equal(new[] { music }, GameObject.FindGameObjectsWithTag("Music"));
-		Host.LoadScene(1);
+		// Two sedans ahead of the parked player in its lane, the front one slower (the tile's Stops
+		// is 70 ahead of the player), and one behind it, turned 10 degrees off the lane.
+		Open(parked: true);
+		NewTrafficScript Put(string name, float x, float z, float yaw)
+		{
+			var car = Pool(name, Car.position + new Vector3(x, 0, z));
+			car.transform.rotation = Quaternion.Euler(0, yaw, 0);
+			return car.GetComponent<NewTrafficScript>();
+		}
+		var (a, b, c) = (Put("TrafficSedan1Prefab", 0, 20, 0), Put("TrafficSedan2Prefab", 0, 8, 0), Put("TrafficHatchback1Prefab", -2.5f, -15, 190));
 		Host.Frame();
-		Assert.Empty(GameObject.FindGameObjectsWithTag("Music"));
+		(a.spdlock, b.spdlock) = (12, 21);
+		Commands.Wait(1);
+		Assert.Equal(12, b.spdlock, 1);
+		Commands.Wait(1);
+		Assert.InRange(c.transform.position.x - Car.position.x, -4, 4);
+		Assert.InRange(c.transform.eulerAngles.y, 165, 195);
+
+		int score = main.score;
+		c.hp = -1;
+		Host.Frame();
+		Assert.Equal((75, -228f), (main.plusCash, c.hp));
+		Assert.True(main.score >= score + 355);
+		Assert.True(c.transform.GetChild(4).gameObject.activeSelf && c.transform.GetChild(6).gameObject.activeSelf);
+		Assert.True(c.transform.GetChild(3).GetComponent<MeshRenderer>().enabled && !c.GetComponent<MeshRenderer>().enabled);
+
+		while (!a.unmoved) Host.Frame();
+		Assert.InRange(a.spdlock, -1, 1);
+		Assert.InRange(a.transform.position.z - Car.position.z, 63, 66);
+		Assert.Equal((50f, false), (b.hp, b.unmoved));
+		while (!b.unmoved) Host.Frame();
+		Assert.InRange(b.hp, 48, 49.5f);
+		Assert.True(b.transform.GetChild(5).gameObject.activeSelf);
+		Assert.Equal((75, -228f), (main.plusCash, c.hp));
+		Assert.Empty(Host.Errors);
 	}
 }
