@@ -79,7 +79,6 @@ public class WorldTests
 	public void TrafficWaitsOnItsLaneUntilSeenThenDrivesAndGoesWhenFar()
 	{
 		Open();
-		var spawners = Host.SceneObjects.Select(g => g.GetComponent<TrafficSpawnerScript>()).Where(s => s != null).ToArray();
 		int waited = 0, drove = 0, went = 0;
 		var live = Live<NewTrafficScript>();
 		var driving = live.Where(c => !c.unmoved).ToArray();
@@ -89,7 +88,8 @@ public class WorldTests
 			var now = Live<NewTrafficScript>();
 			foreach (var car in now.Except(live))
 			{
-				var lane = spawners.Single(s => s.transform.position.x == car.transform.position.x && Mathf.Abs(s.transform.position.z - car.transform.position.z) < 37);
+				var lane = Host.SceneObjects.Select(g => g.GetComponent<TrafficSpawnerScript>())
+					.Single(s => s && s.transform.position.x == car.transform.position.x && Mathf.Abs(s.transform.position.z - car.transform.position.z) < 37);
 				Assert.Equal(lane.CompareTag("r") ? 0 : 180, car.transform.eulerAngles.y, 1);
 			}
 			foreach (var car in now)
