@@ -79,6 +79,16 @@ public class MenuTests
 		Assert.Equal(0, PlayerPrefs.GetInt("Muted"));
 		Assert.Equal("ON", Text("SettingsUI/Sound/button/Text"));
 		Assert.Equal(1, AudioListener.volume);
+		// Muted, the garage's start and the chase keep the listener silent.
+		Commands.Run("click MenuMain.OnOff");
+		Commands.Run("click MenuMain.StartGame");
+		Commands.Wait(0.2f);
+		AudioListener.volume = 1;
+		Commands.Run("click ParkingMain.OnStart");
+		Assert.Equal(0, AudioListener.volume);
+		Commands.Wait(1);
+		Assert.Equal(3, Application.loadedLevel);
+		Assert.Equal(0, AudioListener.volume);
 	}
 
 	[Fact]
