@@ -239,12 +239,11 @@ namespace UnityEngine
 		public static float fixedDeltaTime = 0.02f;
 	}
 
-	public enum KeyCode { None, Escape, LeftArrow, RightArrow, UpArrow, DownArrow, LeftAlt, G, Space, Return }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum KeyCode { None, Escape, LeftArrow, RightArrow, UpArrow, DownArrow, LeftAlt, G }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public float deltaTime;
 		public TouchPhase phase;
@@ -275,7 +274,7 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			down.Clear(); up.Clear();
-			touches = touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
+			touches = touches.Where(t => t.phase != TouchPhase.Ended)
 				.Select(t => { t.phase = TouchPhase.Stationary; t.deltaPosition = new Vector2(0, 0); return t; }).ToList();
 		}
 

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Impulse, VelocityChange }
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 
 	public class PhysicMaterial : Object { }
@@ -39,7 +39,6 @@ namespace UnityEngine
 			dv += mode switch
 			{
 				ForceMode.Force => force * (Time.fixedDeltaTime / mass),
-				ForceMode.Acceleration => force * Time.fixedDeltaTime,
 				ForceMode.Impulse => force / mass,
 				_ => force,
 			};
@@ -52,8 +51,7 @@ namespace UnityEngine
 			Vector3 s = GetComponent<BoxCollider>()?.size ?? new Vector3(1, 1, 1);
 			Vector3 t = transform.InverseTransformDirection(torque);
 			float k = mode == ForceMode.Force ? Time.fixedDeltaTime : 1;
-			float m = mode == ForceMode.VelocityChange || mode == ForceMode.Acceleration ? 12 : mass;
-			var local = new Vector3(t.x / (s.y * s.y + s.z * s.z), t.y / (s.x * s.x + s.z * s.z), t.z / (s.x * s.x + s.y * s.y)) * (12 * k / m);
+			var local = new Vector3(t.x / (s.y * s.y + s.z * s.z), t.y / (s.x * s.x + s.z * s.z), t.z / (s.x * s.x + s.y * s.y)) * (12 * k / mass);
 			dw += transform.TransformDirection(local);
 		}
 		public void AddTorque(float x, float y, float z) => AddTorque(new Vector3(x, y, z));
@@ -137,9 +135,7 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public float distance;
-		public Vector3 point;
 		public Collider collider;
-		public Transform transform => collider.transform;
 	}
 
 	public static class Physics
@@ -275,7 +271,7 @@ namespace UnityEngine
 				}
 				if (miss || near <= 0 || near > best) continue;
 				best = near; found = true;
-				hitInfo = new RaycastHit { distance = near, point = origin + d * near, collider = c };
+				hitInfo = new RaycastHit { distance = near, collider = c };
 			}
 			return found;
 		}
