@@ -62,7 +62,6 @@ namespace UnityEngine
 		public int layer;
 		public bool isStatic;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types)
 		{
 			this.name = name;
@@ -177,8 +176,7 @@ namespace UnityEngine
 		internal int frame;
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
@@ -227,8 +225,6 @@ namespace UnityEngine
 			return cache[(type, name)] = call;
 		}
 
-		internal static bool Has(MonoBehaviour m, string name) => Find(m.GetType(), name) != null;
-
 		internal static void Send(MonoBehaviour m, string name, object arg = null)
 		{
 			var call = Find(m.GetType(), name);
@@ -253,7 +249,7 @@ namespace UnityEngine
 		public Vector3 localPosition;
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = new Vector3(1, 1, 1);
-		public Vector3 lossyScale { get { Vector3 p = parentT == null ? new Vector3(1, 1, 1) : parentT.lossyScale; return new Vector3(p.x * localScale.x, p.y * localScale.y, p.z * localScale.z); } }
+		internal Vector3 lossyScale { get { Vector3 p = parentT == null ? new Vector3(1, 1, 1) : parentT.lossyScale; return new Vector3(p.x * localScale.x, p.y * localScale.y, p.z * localScale.z); } }
 
 		public Transform parent
 		{
