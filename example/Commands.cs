@@ -31,7 +31,7 @@ public static class Commands
 				case "move": Finger(TouchPhase.Moved, w); break;
 				case "lift": Finger(TouchPhase.Ended, w); break;
 				case "click": Click(w[1], w.Length > 2 ? (int?)int.Parse(w[2]) : null); break;
-				case "scene": Host.LoadScene(int.Parse(w[1])); break;
+				case "scene": Host.LoadScene(int.Parse(w[1])); Host.Frame(); break;
 				case "seed": UnityEngine.Random.InitState(int.Parse(w[1])); break;
 				case "show": Show(); break;
 				case "Quit": Host.QuitRequested = true; break;

@@ -23,7 +23,6 @@ public class ChaseTests
 	static Main Chase()
 	{
 		Commands.Run("scene 3");
-		Host.Frame();
 		return GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Main>();
 	}
 

@@ -13,8 +13,7 @@ public class MenuTests
 	{
 		Host.Reset();
 		Scenes.Register();
-		Host.LoadScene(scene);
-		Host.Frame();
+		Commands.Run("scene " + scene);
 	}
 
 	static GameObject Find(string path)
@@ -140,8 +139,7 @@ public class MenuTests
 		Host.Reset();
 		Scenes.Register();
 		PlayerPrefs.SetInt("Muted", 1);
-		Host.LoadScene(4);
-		Host.Frame();
+		Commands.Run("scene 4");
 		Assert.Equal("OFF", Text("UI/Sound/Button/Text"));
 		Commands.Run("click SettingsMain.OnOff");
 		Assert.Equal(0, PlayerPrefs.GetInt("Muted"));
@@ -155,6 +153,7 @@ public class MenuTests
 		Open(4);
 		Commands.Run("press Escape");
 		Assert.Equal(0, Application.loadedLevel);
+		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -165,10 +164,11 @@ public class MenuTests
 		Assert.Equal("Loading...", Text("UI/Back/Text"));
 		Host.Frame();
 		Assert.Equal(0, Application.loadedLevel);
-		Host.LoadScene(5);
+		Commands.Run("scene 5");
 		Commands.Run("press Escape");
 		Assert.Equal(200000, PlayerPrefs.GetInt("Cash"));
 		Assert.Equal(0, Application.loadedLevel);
+		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]

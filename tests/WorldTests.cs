@@ -27,7 +27,6 @@ public class WorldTests
 		PlayerPrefs.SetInt("PassedTutorial", 1);
 		Commands.Run("seed " + seed);
 		Commands.Run("scene 3");
-		Host.Frame();
 		main = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Main>();
 		main.pcs.unmoved = parked;
 		Commands.Wait(1);
