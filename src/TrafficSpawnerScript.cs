@@ -50,7 +50,7 @@ public class TrafficSpawnerScript : MonoBehaviour {
 	}
 	void Update () {
 		if (!filled) {
-			if (!dontSpawn || Application.loadedLevel == 0) {
+			if (!dontSpawn || Application.loadedLevel == 1) {
 				
 				// Draws 1..109. With these weights: 1..8 gas truck, 9..69 car, 70..77 bus, and
 				// 78..109 spawns nothing but still blocks the spawner.
@@ -74,7 +74,7 @@ public class TrafficSpawnerScript : MonoBehaviour {
 					}
 					filled = true;
 					// Trucks, buses and empty rolls stop this spawner until it is re-enabled,
-					// except in level 0. Ordinary cars do not.
+					// except in the menu (level 1). Ordinary cars do not.
 					dontSpawn = true;
 				} else if (type <= gtver + trafver) {
 					cn = Random.Range (1, 4);

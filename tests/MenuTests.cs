@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using MarchingBytes;
 using UnityEngine;
 using UnityEngine.UI;
@@ -179,7 +180,7 @@ public class MenuTests
 		UnityEngine.Random.InitState(7);
 		Host.LoadScene(1);
 		Commands.Wait(1.5f);
-		var car = Host.SceneObjects.Single(g => g.activeInHierarchy && g.GetComponent<NewTrafficScript>());
+		var car = Traffic().Single(g => g.transform.position.x < 0);
 		float z = car.transform.position.z;
 		Commands.Wait(1);
 		Assert.InRange(car.transform.position.z - z, 9, 22);
@@ -187,6 +188,16 @@ public class MenuTests
 		Commands.Wait(3);
 		Assert.False(car.activeSelf);
 		Assert.True(car.GetComponent<PoolObject>().isPooled);
+		// Once both spawners have drawn a gas truck, a bus or nothing, vehicles still come.
+		var dontSpawn = typeof(TrafficSpawnerScript).GetField("dontSpawn", BindingFlags.NonPublic | BindingFlags.Instance);
+		Commands.Wait(60);
+		Assert.All(Host.SceneObjects.Select(g => g.GetComponent<TrafficSpawnerScript>()).Where(s => s), s => Assert.True((bool)dontSpawn.GetValue(s)));
+		var live = Traffic();
+		int came = 0;
+		for (int i = 0; i < 20 * 60; i++) { Host.Frame(); came += Traffic().Except(live).Count(); live = Traffic(); }
+		Assert.True(came > 1);
 		Assert.Empty(Host.Errors);
 	}
+
+	static GameObject[] Traffic() => Host.SceneObjects.Where(g => g.activeInHierarchy && g.GetComponent<NewTrafficScript>()).ToArray();
 }
