@@ -13,9 +13,13 @@ public static partial class Scenes
 {
 	public static void Register()
 	{
-		// The project's layer matrix: layer 19 (stop triggers and "Stops") meets only 10, 16, 18, 19.
+		// The project's layer matrix: layer 19 (the traffic's stop triggers) meets only 10, 16, 18
+		// and 20 ("Stops"), which meets only 19.
 		for (int i = 0; i < 32; i++)
-			if (i != 10 && i != 16 && i != 18 && i != 19) Physics.IgnoreLayerCollision(19, i);
+		{
+			if (i != 10 && i != 16 && i != 18 && i != 20) Physics.IgnoreLayerCollision(19, i);
+			if (i != 19) Physics.IgnoreLayerCollision(20, i);
+		}
 		// Layer 9, the cops' detectors, meets only what stands in a cop's way: 10, 11, 16, 18, 21.
 		for (int i = 0; i < 32; i++)
 			if (i != 10 && i != 11 && i != 16 && i != 18 && i != 21) Physics.IgnoreLayerCollision(9, i);

@@ -29,7 +29,7 @@ public static partial class Scenes
 			Make("Barrier", typeof(BoxCollider)).Box(8, 1, 1).At(20, 0.5f, 30));
 		var ai = Car("TrafficCar", 500, new object[] { typeof(TrafficWheel), "Front" }, new object[] { typeof(TrafficWheel), "Rear" });
 		var body = ai.AddComponent<TrafficBody>();
-		body.StopsMask = 1 << 19;
+		body.StopsMask = 1 << 20;
 		body.TrafficMask = 1 << 18;
 		Make("Ray", "ray1", typeof(RayScript)).At(0, 0, 2, 45).transform.parent = ai.transform;
 		Make("Ray", "ray2", typeof(RayScript)).At(0, 0, 2, -45).transform.parent = ai.transform;

@@ -59,8 +59,8 @@ public static partial class Scenes
 				Make("Rail", 13, typeof(BoxCollider)).Box(0.5f, 1, 360, true).At(-10, 0.5f, 0),
 				Make("Rail", 13, typeof(BoxCollider)).Box(0.5f, 1, 360, true).At(0, 0.5f, 0),
 				Make("Rail", 13, typeof(BoxCollider)).Box(0.5f, 1, 360, true).At(10, 0.5f, 0),
-				Make("Stops", "Stops", 19, typeof(BoxCollider)).Box(20, 2, 2, true).At(0, 1, 170),
-				Make("Stops", "Stops", 19, typeof(BoxCollider)).Box(20, 2, 2, true).At(0, 1, -170)),
+				Make("Stops", "Stops", 20, typeof(BoxCollider)).Box(20, 2, 2, true).At(0, 1, 170),
+				Make("Stops", "Stops", 20, typeof(BoxCollider)).Box(20, 2, 2, true).At(0, 1, -170)),
 			spawners);
 		foreach (var (x, z) in kind.Length == 1 ? new[] { (-60, 60), (-60, -60), (60, 60), (60, -60) } : new[] { (-60, 140), (-60, -140) })
 			Add(tile, Make("Building", "Building", 11, typeof(BoxCollider), typeof(MeshRenderer)).Box(40, 20, 40).At(x, 10, z));

@@ -263,8 +263,9 @@ public class WorldTests
 	[Fact]
 	public void TrafficSteersByTheRailsSlowsBehindSlowerCarsBrakesAtStopsAndExplodesOnce()
 	{
-		// Two sedans ahead of the parked player in its lane, the front one slower (the tile's Stops
-		// is 70 ahead of the player), and one behind it, turned 10 degrees off the lane.
+		// A hatchback and a sedan ahead of the parked player in its lane, the front one slower (the
+		// tile's Stops is 70 ahead of the player), and one behind it, turned 10 degrees off the lane.
+		// The sedan's stop trigger reaches the hatchback's before their bodies meet.
 		Open(parked: true);
 		NewTrafficScript Put(string name, float x, float z, float yaw)
 		{
@@ -272,7 +273,7 @@ public class WorldTests
 			car.transform.rotation = Quaternion.Euler(0, yaw, 0);
 			return car.GetComponent<NewTrafficScript>();
 		}
-		var (a, b, c) = (Put("TrafficSedan1Prefab", 0, 20, 0), Put("TrafficSedan2Prefab", 0, 8, 0), Put("TrafficHatchback1Prefab", -2.5f, -15, 190));
+		var (a, b, c) = (Put("TrafficHatchback2Prefab", 0, 20, 0), Put("TrafficSedan2Prefab", 0, 8, 0), Put("TrafficHatchback1Prefab", -2.5f, -15, 190));
 		Host.Frame();
 		(a.spdlock, b.spdlock) = (12, 21);
 		Commands.Wait(1);
