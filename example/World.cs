@@ -38,7 +38,9 @@ public static partial class Scenes
 	{
 		while (!main.playerSet) yield return null;
 		Vector3 at = main.car.transform.position;
-		main.tls.SpawnTile("Crossroad", 0, 0, (int)(at.z / 90), (int)(at.x / 90), 0);
+		// The first tile has no parent: its own cell stands for one, so all four arms are built.
+		int x = (int)(at.z / 90), y = (int)(at.x / 90);
+		main.tls.SpawnTile("Crossroad", x, y, x, y, 0);
 	}
 
 	/// <summary>A 360 square of ground with a road along z through its middle: rails, a "Stops"

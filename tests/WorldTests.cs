@@ -55,7 +55,8 @@ public class WorldTests
 	[Fact]
 	public void RoadTilesGrowFromTheFirstCrossroadByTagAndRotationAndFarOnesGo()
 	{
-		Open();
+		// Seed 2 puts the car in cell (-1, 0), next to (0, 0).
+		Open(2);
 		int x = (int)(main.ppos.z / 90), y = (int)(main.ppos.x / 90);
 		void Check()
 		{
@@ -65,6 +66,8 @@ public class WorldTests
 			Assert.All(tiles, t => Assert.InRange(Far(t.transform.position), 0, 284));
 		}
 		Assert.Equal("Crossroad", main.tls.GetName(x, y));
+		Assert.Equal((-1, 0), (x, y));
+		Assert.All(new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) }, c => Assert.Contains(main.tls.GetName(c.Item1, c.Item2), new[] { "Forward", "Turn", "Tripleroad", "Crossroad" }));
 		Assert.True(main.tls.NameDictionary.Count > 9);
 		Check();
 		Commands.Wait(10);
