@@ -194,7 +194,7 @@ public class MenuTests
 		Assert.All(Host.SceneObjects.Select(g => g.GetComponent<TrafficSpawnerScript>()).Where(s => s), s => Assert.True((bool)dontSpawn.GetValue(s)));
 		var live = Traffic();
 		int came = 0;
-		for (int i = 0; i < 20 * 60; i++) { Host.Frame(); came += Traffic().Except(live).Count(); live = Traffic(); }
+		for (int i = 0; i < 20 * 60; i++) { Host.Frame(); var now = Traffic(); came += now.Except(live).Count(); live = now; }
 		Assert.True(came > 1);
 		Assert.Empty(Host.Errors);
 	}
