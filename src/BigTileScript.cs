@@ -108,6 +108,7 @@ public class BigTileScript : MonoBehaviour
 	{
 		x = (int)(transform.position.x / 360f);
 		z = (int)(transform.position.z / 360f);
+		xp1 = xm1 = zp1 = zm1 = false;
 	}
 
 	private void Update()

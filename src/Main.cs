@@ -80,7 +80,7 @@ public class Main : MonoBehaviour
 		bustedtext.text = "Busted!";
 		music = GameObject.FindGameObjectWithTag("Music").GetComponent<AudioSource>();
 		smv = music.volume;
-		if (PlayerPrefs.GetInt("Muted") == 1)  AudioListener.volume = 1;
+		if (PlayerPrefs.GetInt("Muted") == 1)  AudioListener.volume = 0;
 		cash = PlayerPrefs.GetInt("Cash");
 		if (PlayerPrefs.HasKey("HS")) highscore = PlayerPrefs.GetInt("HS");
 		tiles.SpawnTile(Random.Range(1, 4).ToString(), 0, 0);
@@ -317,7 +317,7 @@ public class Main : MonoBehaviour
 		if (busted) { pcs.unmoved = true; tab++; cmr.orthographicSize -= 1; if (tab >= 60) { bustedPanel.SetActive(true); AudioListener.volume = Mathf.Lerp(AudioListener.volume, 0.4f, 0.2f); } }
 
 		if (PlayerPrefs.GetInt("Muted") == 1) AudioListener.volume = 0;
-		else if (Time.timeScale != 0) AudioListener.volume = 1;
+		else if (Time.timeScale != 0 && !busted) AudioListener.volume = 1;
 	}
 
 	public void OnBusted()
@@ -474,7 +474,7 @@ public class Main : MonoBehaviour
 	/// </summary>
 	public int TimeInSeconds()
 	{
-		return System.DateTime.Now.Hour * 60 * 60 + System.DateTime.Now.Minute * 60 + System.DateTime.Now.Second;
+		return (int)System.DateTime.Now.TimeOfDay.TotalSeconds;
 	}
 
 	/// <summary>

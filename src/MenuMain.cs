@@ -142,7 +142,7 @@ public class MenuMain : MonoBehaviour
 
 	public int TimeInSeconds()
 	{
-		return System.DateTime.Now.Hour * 60 * 60 + System.DateTime.Now.Minute * 60 + System.DateTime.Now.Second;
+		return (int)System.DateTime.Now.TimeOfDay.TotalSeconds;
 	}
 
 	public void Click()

@@ -382,9 +382,8 @@ public class NewTileScript : MonoBehaviour
             list = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Main>().tls;
             TilesSpawned = false;
             pos = transform.position;
-            // Rotation is truncated to int, so a yaw like 89.99 becomes 89 and matches no branch
-            // in SpawnTiles.
-            rt = (int)transform.eulerAngles.y;
+            // Rotation is rounded to whole degrees, so a yaw like 89.99 reads 90 and 359.99 reads 0.
+            rt = Mathf.RoundToInt(transform.eulerAngles.y) % 360;
             y = (int)(pos.x / 90f);
             x = (int)(pos.z / 90f);
             xp1 = list.IsMyParent(x, y, x + 1, y);

@@ -137,12 +137,12 @@ using System;
 				OnBecameVisible();
 			} 
 			if (stop) {
-				// Brakes at 40 per second. Once near 0 the car parks: stop clears and unmoved
+				// Brakes at 40 per second. Once under 1 the car parks: stop clears and unmoved
 				// stays true.
 				if (spdlock > 0) {
 					spdlock -= Time.deltaTime * 40;
 				}
-				if (spdlock < 1 && spdlock > -1) {
+				if (spdlock < 1) {
 					stop = false;
 					unmoved = true;
 				}
@@ -198,7 +198,7 @@ using System;
 					// Other traffic cars are knocked loose with a third of the force. Other bodies
 					// get the full force. This car gets a fifth in a random direction; an all-zero
 					// direction gives no push.
-					if(hit.GetComponent<NewTrafficScript>() != null) {
+					if(hit.GetComponent<NewTrafficScript>() != null && rg != GetComponent<Rigidbody>()) {
 						hit.GetComponent<NewTrafficScript>().unmoved = true;
 						rg.AddForce(rg.transform.up * upmod/3, ForceMode.Impulse);
 						rg.AddForce((rg.transform.position- transform.position).normalized * force/3, ForceMode.Impulse);

@@ -499,7 +499,7 @@ public class ParkingMain : MonoBehaviour
         currentCar++;
     }
     
-    void minus1()
+    public void minus1()
     {
         customCN = true;
         currentCar--;

@@ -27,6 +27,7 @@ public class PlayerTurretScript : MonoBehaviour {
 		// Only targets closer than about 141 units (squared distance 20000) can be picked; the
 		// 90-unit sphere already stays inside that.
 		mindist = 20000;
+		nearestCop = null;
 		polices = Physics.OverlapSphere(transform.position, 90, police);
 		foreach(Collider col in polices){
 			if((col.transform.position-transform.position).sqrMagnitude<mindist){
@@ -36,7 +37,7 @@ public class PlayerTurretScript : MonoBehaviour {
 		}
 		// With no cop in range the turret keeps aiming at the last target position.
 		if(nearestCop!=null) targpos = nearestCop.transform.position;
-		transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, Quaternion.LookRotation(targpos-transform.position).eulerAngles, Time.deltaTime*4);
+		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(targpos-transform.position), Time.deltaTime*4);
 		// Keeps only yaw so the turret never tilts.
 		transform.localRotation = Quaternion.Euler(0, transform.localEulerAngles.y, 0);
 		time+=Time.deltaTime;
@@ -50,8 +51,8 @@ public class PlayerTurretScript : MonoBehaviour {
 	void Shoot(){
 		GameObject shell = MarchingBytes.EasyObjectPool.instance.GetObjectFromPool("ShellPrefab", transform.TransformPoint(shellpos), Quaternion.Euler(0, 0, 0));
 		shell.transform.LookAt(player.position);
-		// Pitch toward the player is damped to 20% and yaw follows the turret.
-		shell.transform.rotation = Quaternion.Euler(shell.transform.eulerAngles.x*0.2f, transform.eulerAngles.y, 0);
+		// Pitch toward the player (up or down) is damped to 20% and yaw follows the turret.
+		shell.transform.rotation = Quaternion.Euler(Mathf.DeltaAngle(0, shell.transform.eulerAngles.x)*0.2f, transform.eulerAngles.y, 0);
 	}
 
 }

@@ -337,8 +337,7 @@ public class PoliceScript : MonoBehaviour
 		{
 			Smoke.SetActive(true);
 		}
-		// transformpos is the position cached during the previous frame's Update.
-		distance = Vector3.Distance(transformpos, player.position);
+		distance = Vector3.Distance(transform.position, player.position);
 
 		if(distance > 120)
 		{

@@ -41,7 +41,8 @@ public class TankTurretScript : MonoBehaviour
 	{
 		GameObject obj = MarchingBytes.EasyObjectPool.instance.GetObjectFromPool("ShellPrefab", transform.TransformPoint(shellpos), Quaternion.Euler(0f, 0f, 0f));
 		obj.transform.LookAt(player.position);
-		// The shell's pitch toward the player is reduced to 70% and its yaw follows the turret.
-		obj.transform.rotation = Quaternion.Euler(obj.transform.eulerAngles.x * 0.7f, transform.eulerAngles.y, 0f);
+		// The shell's pitch toward the player (up or down) is reduced to 70% and its yaw follows
+		// the turret.
+		obj.transform.rotation = Quaternion.Euler(Mathf.DeltaAngle(0f, obj.transform.eulerAngles.x) * 0.7f, transform.eulerAngles.y, 0f);
 	}
 }

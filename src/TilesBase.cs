@@ -17,7 +17,7 @@ public class TilesBase
 	
 	public void SpawnTile (string name, int xx, int yy)
 	{
-		key=xx.ToString () + yy.ToString ();
+		key=xx.ToString () + "," + yy.ToString ();
 		
 		if (dict.ContainsKey (key)) {
 			if (!dict [key]) {
@@ -32,7 +32,7 @@ public class TilesBase
 	
 	public void Clean(int xx, int zz)
 	{
-		key=xx.ToString () + zz.ToString ();
+		key=xx.ToString () + "," + zz.ToString ();
 		
 		// The indexer adds the key if missing; the pooled object stays.
 		dict[key]=false;

@@ -7,8 +7,8 @@ using MarchingBytes;
 public class TilesInfo
 {
 		/// <summary>
-		/// All dictionaries share one key, the digits of x then y joined as text: cell (3,12) gives
-		/// "312".
+		/// All dictionaries share one key, x and y joined as text with a comma: cell (3,12) gives
+		/// "3,12".
 		/// </summary>
 		public Dictionary<string,int> RotationDictionary; 
 		public Dictionary<string,string> NameDictionary;
@@ -40,7 +40,7 @@ public class TilesInfo
 		// gives the name of the tile at certain position
 		public string GetName (int xx, int yy)
 		{
-				key = xx.ToString () + yy.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
 				if (NameDictionary.ContainsKey (key)) {
 						return NameDictionary [key];
 				} else {
@@ -51,7 +51,7 @@ public class TilesInfo
 		// gives its rotation
 		public int GetRotation (int xx, int yy)
 		{
-				key = xx.ToString () + yy.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
 				if (RotationDictionary.ContainsKey (key)) {
 						return RotationDictionary [key];
 				} else {
@@ -68,8 +68,8 @@ public class TilesInfo
 				// if we think we need to spawn
 				SpawnNew = true;
 				
-				key = xx.ToString () + yy.ToString ();
-				parentkey = px.ToString () + py.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
+				parentkey = px.ToString () + "," + py.ToString ();
 				
 				if (NameDictionary.ContainsKey (key)) {
 						
@@ -130,7 +130,7 @@ public class TilesInfo
 		{
 				// Replaces the tile as given, without merging and without touching the parent
 				// record.
-				key = xx.ToString () + yy.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
 				
 				// better have something to replace though
 				if (NameDictionary.ContainsKey (key)) {
@@ -201,8 +201,11 @@ public class TilesInfo
 										srt = 90;
 								}
 						} else if (sabjname == "Turn") {
-								// Turns 180 apart cover all four sides and make a crossroad.
-								if (rt == sabjrt - 180 || rt == sabjrt + 180) {
+								// The same turn adds no side; turns 180 apart cover all four sides and
+								// make a crossroad.
+								if (rt == sabjrt) {
+										SpawnNew = false;
+								} else if (rt == sabjrt - 180 || rt == sabjrt + 180) {
 										sn = "Crossroad";
 										srt = rt;
 								} else {
@@ -272,7 +275,7 @@ public class TilesInfo
 		// but the position and rotation is related to xx and yy in a way
 		public void SpawnRawTile (string TileName, int xx, int yy, int rt)
 		{
-				key = xx.ToString () + yy.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
 				
 				if (!NameDictionary.ContainsKey (key)) {
 						NameDictionary.Add (key, TileName);
@@ -290,7 +293,7 @@ public class TilesInfo
 		// clean the tile information
 		public void Clean (int xx, int yy)
 		{
-				key = xx.ToString () + yy.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
 				
 				// Lock and parent entries are kept, and the object is not returned to the pool
 				// here.
@@ -302,7 +305,7 @@ public class TilesInfo
 		// lock, unlock, IsLocked are used to determine is a certain tile is locked, if it is, it can not move/rotate
 		public void Lock (int xx, int yy)
 		{
-				key = xx.ToString () + yy.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
 				
 				if (!LockedDictionary.ContainsKey (key)) {
 						LockedDictionary.Add (key, true);
@@ -313,7 +316,7 @@ public class TilesInfo
 		
 		public void Unlock (int xx, int yy)
 		{
-				key = xx.ToString () + yy.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
 				
 				if (!LockedDictionary.ContainsKey (key)) {
 						LockedDictionary.Add (key, false);
@@ -324,7 +327,7 @@ public class TilesInfo
 		
 		public bool IsLocked (int xx, int yy)
 		{
-				key = xx.ToString () + yy.ToString ();
+				key = xx.ToString () + "," + yy.ToString ();
 				
 				// A cell never locked or unlocked counts as unlocked.
 				if (!LockedDictionary.ContainsKey (key)) {
@@ -339,8 +342,8 @@ public class TilesInfo
 		{
 				// True when the recorded parent of (x2,y2) is (x1,y1); IsMyParent is the same test
 				// with the pairs swapped.
-				if (ParentDictionary.ContainsKey (x2.ToString () + y2.ToString ())) {
-						return ParentDictionary [x2.ToString () + y2.ToString ()] == x1.ToString () + y1.ToString ();
+				if (ParentDictionary.ContainsKey (x2.ToString () + "," + y2.ToString ())) {
+						return ParentDictionary [x2.ToString () + "," + y2.ToString ()] == x1.ToString () + "," + y1.ToString ();
 				} else {
 						return false;
 				}
@@ -348,8 +351,8 @@ public class TilesInfo
 		
 		public bool IsMyParent (int x1, int y1, int x2, int y2)
 		{
-				if (ParentDictionary.ContainsKey (x1.ToString () + y1.ToString ())) {
-						return ParentDictionary [x1.ToString () + y1.ToString ()] == x2.ToString () + y2.ToString ();
+				if (ParentDictionary.ContainsKey (x1.ToString () + "," + y1.ToString ())) {
+						return ParentDictionary [x1.ToString () + "," + y1.ToString ()] == x2.ToString () + "," + y2.ToString ();
 				} else {
 						return false;
 				}

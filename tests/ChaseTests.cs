@@ -138,10 +138,32 @@ public class ChaseTests
 		Assert.True(nearest < 10);
 		Assert.Equal(2, sirens.Count);
 
+		// A cop left far behind goes back to the pool, and stays out when it is sent out again
+		// near the player, as the player's spawner sends it.
+		var gone = GameObject.FindGameObjectsWithTag("Police")[0];
+		gone.transform.position += new Vector3(200, 0, 0);
+		while (gone.activeSelf) Host.Frame();
+		var near = main.car.transform.position;
+		Assert.Same(gone, EasyObjectPool.instance.GetObjectFromPool("PoliceCar1Prefab", new Vector3(near.x + 30, 4, near.z), Quaternion.identity));
+		Host.Frame();
+		Assert.True(gone.activeSelf);
+
 		main.score = 20600;
 		Commands.Wait(2);
 		Assert.Equal((5, 5, 2), (Pooled("PoliceCar1Prefab"), Pooled("PoliceCar2Prefab"), Pooled("TankPrefab")));
 		Assert.True(Pooled("ShellPrefab") > 0);
+		// A car in the air, above the muzzles: the next shell flies up toward it, not down and back.
+		Transform car = main.car.transform;
+		GameObject shell = null;
+		while (shell == null)
+		{
+			car.position = new Vector3(car.position.x, 12, car.position.z);
+			var flying = Host.SceneObjects.Where(g => g.activeInHierarchy && g.GetComponent<ShellScript>()).ToList();
+			Host.Frame();
+			shell = Host.SceneObjects.FirstOrDefault(g => g.activeInHierarchy && g.GetComponent<ShellScript>() && !flying.Contains(g));
+		}
+		Vector3 aim = shell.transform.forward, toCar = car.position - shell.transform.position;
+		Assert.True(aim.y > 0 && aim.x * toCar.x + aim.z * toCar.z > 0);
 		main.score = 0;
 		Commands.Wait(0.5f);
 		Assert.Equal((2, 0, 0), (Pooled("PoliceCar1Prefab"), Pooled("PoliceCar2Prefab"), Pooled("TankPrefab")));

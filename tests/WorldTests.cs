@@ -49,6 +49,11 @@ public class WorldTests
 			tiles = now;
 		}
 		Assert.True(came > 0 && went > 0);
+
+		// Cells whose digits run together each get their big tile: (1, 12) and (11, 2).
+		main.tiles.SpawnTile("1", 1, 12);
+		main.tiles.SpawnTile("1", 11, 2);
+		Assert.Equal(2, Live<BigTileScript>().Count(t => t.transform.position == new Vector3(360, 0, 4320) || t.transform.position == new Vector3(3960, 0, 720)));
 		Assert.Empty(Host.Errors);
 	}
 
@@ -146,6 +151,26 @@ public class WorldTests
 		Assert.True(main.pcs.hp < 800);
 		Commands.Wait(1);
 		Assert.True(jet.transform.position.y > 5);
+		// One cop in range, just east of north, and the turret aimed 20 degrees west of it: the
+		// turret turns the short way, across north.
+		var police = GameObject.FindGameObjectsWithTag("Police");
+		foreach (var other in police.Skip(1)) other.transform.position += new Vector3(150, 0, 0);
+		police[0].transform.position = turret.position + new Vector3(1, -1, 15);
+		turret.rotation = Quaternion.Euler(0, 340, 0);
+		Host.Frame();
+		Assert.InRange(Vector3.Angle(turret.forward, new Vector3(1, 0, 15)), 0, 23);
+		// The Tank nose down, as on a slope, so it stands above the muzzle: the next shell still
+		// flies near level, not into the ground.
+		GameObject shell = null;
+		while (shell == null)
+		{
+			Car.rotation = Quaternion.Euler(15, Car.eulerAngles.y, 0);
+			turret.localRotation = Quaternion.identity;
+			var flying = Live<ShellScript>();
+			Host.Frame();
+			shell = Live<ShellScript>().Except(flying).FirstOrDefault()?.gameObject;
+		}
+		Assert.InRange(shell.transform.forward.y, 0, 0.2f);
 
 		// On the Sea tile's bridge big cops come along the road; off it the car skids and sinks.
 		Open(23);
@@ -167,9 +192,9 @@ public class WorldTests
 	static (string, int) Merge(int cell, string on, int onRt, string put, int putRt)
 	{
 		main.tls.SpawnRawTile(on, cell, 40, onRt);
-		var before = main.tls.ObjectDictionary[cell + "40"];
+		var before = main.tls.ObjectDictionary[cell + ",40"];
 		main.tls.SpawnTile(put, 99, 99, cell, 40, putRt);
-		var tile = main.tls.ObjectDictionary[cell + "40"];
+		var tile = main.tls.ObjectDictionary[cell + ",40"];
 		Assert.True(tile.activeSelf);
 		Assert.Equal((tile.tag, (int)tile.transform.eulerAngles.y), (main.tls.GetName(cell, 40), main.tls.GetRotation(cell, 40)));
 		Assert.Equal(tile == before, main.tls.GetName(cell, 40) == on && main.tls.GetRotation(cell, 40) == onRt);
@@ -199,6 +224,12 @@ public class WorldTests
 		Assert.Equal(("Crossroad", 0), Merge(16, "Crossroad", 0, "Tripleroad", 90));
 		Assert.Equal(("Tripleroad", 90), Merge(17, "Tripleroad", 90, "Tripleroad", 90));
 		Assert.Equal(("Forward", 90), Merge(18, "Forward", 90, "Empty", 0));
+		Assert.Equal(("Turn", 90), Merge(19, "Turn", 90, "Turn", 90));
+
+		// Cells whose digits run together are kept apart: (1, 12) and (11, 2).
+		main.tls.SpawnRawTile("Forward", 1, 12, 0);
+		main.tls.SpawnRawTile("Turn", 11, 2, 90);
+		Assert.Equal(("Forward", "Turn"), (main.tls.GetName(1, 12), main.tls.GetName(11, 2)));
 		Assert.Empty(Host.Errors);
 	}
 
@@ -301,6 +332,12 @@ public class WorldTests
 		Assert.InRange(b.hp, 48, 49.5f);
 		Assert.True(b.transform.GetChild(5).gameObject.activeSelf);
 		Assert.Equal((75, -228f), (main.plusCash, c.hp));
+
+		// A long frame (a hitch) while the front car brakes from 2: it parks all the same.
+		(a.unmoved, a.stop, a.spdlock) = (false, true, 2);
+		Host.Frame(0.1f);
+		Host.Frame();
+		Assert.True(a.unmoved && !a.stop);
 		Assert.Empty(Host.Errors);
 	}
 }

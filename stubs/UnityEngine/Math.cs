@@ -123,6 +123,15 @@ namespace UnityEngine
 
 		public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
+		/// <summary>Along the shorter arc; t is clamped to 0..1.</summary>
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			double d = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w, th = Math.Acos(Math.Min(1, Math.Abs(d)));
+			double wa = th < 1e-6 ? 1 - t : Math.Sin((1 - t) * th) / Math.Sin(th), wb = (th < 1e-6 ? t : Math.Sin(t * th) / Math.Sin(th)) * (d < 0 ? -1 : 1);
+			return new Quaternion((float)(wa * a.x + wb * b.x), (float)(wa * a.y + wb * b.y), (float)(wa * a.z + wb * b.z), (float)(wa * a.w + wb * b.w)).Normalized();
+		}
+
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
 			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -160,6 +169,8 @@ namespace UnityEngine
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+		/// <summary>The shortest signed turn from current to target, in -180..180.</summary>
+		public static float DeltaAngle(float current, float target) { float d = ((target - current) % 360 + 360) % 360; return d > 180 ? d - 360 : d; }
 	}
 
 	public static class Random
